@@ -1,0 +1,84 @@
+// Stand-in for Unity's UI (UnityEngine.UI and UnityEngine.Events): Text, Button and InputField, with
+// click and edit events that the host raises.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T>(T arg);
+
+	public class UnityEvent
+	{
+		readonly List<UnityAction> calls = new List<UnityAction>();
+		public void AddListener(UnityAction a) { calls.Add(a); }
+		public void RemoveListener(UnityAction a) { calls.Remove(a); }
+		public void RemoveAllListeners() { calls.Clear(); }
+		public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+	}
+
+	public class UnityEvent<T>
+	{
+		readonly List<UnityAction<T>> calls = new List<UnityAction<T>>();
+		public void AddListener(UnityAction<T> a) { calls.Add(a); }
+		public void RemoveListener(UnityAction<T> a) { calls.Remove(a); }
+		public void RemoveAllListeners() { calls.Clear(); }
+		public void Invoke(T arg) { foreach (UnityAction<T> a in calls.ToArray()) a(arg); }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	using UnityEngine.Events;
+
+	public class Graphic : MonoBehaviour
+	{
+		public Color color = Color.white;
+	}
+
+	public class Text : Graphic
+	{
+		public string text = "";
+	}
+
+	public class Selectable : MonoBehaviour
+	{
+		public bool interactable = true;
+	}
+
+	public class Button : Selectable
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+		// What a tap on the button does.
+		public void Press() { if (interactable && isActiveAndEnabled) onClick.Invoke(); }
+	}
+
+	public class InputField : Selectable
+	{
+		public class SubmitEvent : UnityEvent<string> { }
+		public class OnChangeEvent : UnityEvent<string> { }
+		public Text textComponent;
+		public int characterLimit;
+		public SubmitEvent onEndEdit = new SubmitEvent();
+		public OnChangeEvent onValueChanged = new OnChangeEvent();
+		string value = "";
+		public string text
+		{
+			get { return value; }
+			set
+			{
+				this.value = value ?? "";
+				if (textComponent) textComponent.text = this.value;
+				onValueChanged.Invoke(this.value);
+			}
+		}
+		// What typing a text and closing the keyboard does.
+		public void Type(string s)
+		{
+			if (characterLimit > 0 && s.Length > characterLimit) s = s.Substring(0, characterLimit);
+			text = s;
+			onEndEdit.Invoke(text);
+		}
+	}
+}
