@@ -88,7 +88,7 @@ public partial class AI : MonoBehaviour
         {
             for (int y = 0; y < gcOpponent.gridHeight; y++)
             {
-                if (gcOpponent.displayGrid[x, y].state == tileState.NOTHING)
+                if (gcOpponent.displayGrid[x, y].state == tileState.NONE)
                 {
                     availableTiles.Add(gcOpponent.displayGrid[x, y]);
                 }

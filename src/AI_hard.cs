@@ -161,7 +161,7 @@ public class AI_hard : AI_normal
             {
                 if (x >= 0 && x < gcOpponent.gridWidth && y >= 0 && y < gcOpponent.gridHeight
                     && !destList.Contains(new Vector2(x, y))
-                     && gcOpponent.displayGrid[x, y].state == tileState.NOTHING
+                     && gcOpponent.displayGrid[x, y].state == tileState.NONE
                     )
                 {
                     destList.Add(new Vector2(x, y));
@@ -273,7 +273,7 @@ public class AI_hard : AI_normal
                                     // Any shot tile that is not in hitList blocks the placement,
                                     // including hits on other ships. The candidate counts as a
                                     // match because it is in hitList.
-                                    if (gcOpponent.displayGrid[px, py].state != tileState.NOTHING && !hitListMatch)
+                                    if (gcOpponent.displayGrid[px, py].state != tileState.NONE && !hitListMatch)
                                     {
                                         currentPatternValue = -1;
                                         break;
@@ -333,13 +333,29 @@ public class AI_hard : AI_normal
         foreach (Vector2 tilePos in t.ship.occupiedTiles)
         {
             GridTile currentTile = gcOpponent.displayGrid[(int)tilePos.x, (int)tilePos.y];
-            if (currentTile.state == tileState.NOTHING)
+            if (currentTile.state == tileState.NONE)
             {
                 return currentTile;
             }
         }
 
         return null;
+    }
+
+    /// <summary>
+    /// Bounding box of the points: topLeft gets the smallest x and y, the result the width and
+    /// height in tiles, counting both ends as the ship patterns do.
+    /// </summary>
+    private Vector2 GetSizeOfList(List<Vector2> list, ref Vector2 topLeft)
+    {
+        Vector2 min = list[0], max = list[0];
+        foreach (Vector2 p in list)
+        {
+            min = new Vector2(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y));
+            max = new Vector2(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y));
+        }
+        topLeft = min;
+        return new Vector2(max.x - min.x + 1, max.y - min.y + 1);
     }
 
     private bool ListHasVector2d(List<Vector2> list, Vector2 vector)
@@ -451,7 +467,7 @@ public class AI_hard : AI_normal
                         {
                             includesTarget = true;
                         }
-                        if (gcOpponent.displayGrid[tempX, tempY].state != tileState.NOTHING)
+                        if (gcOpponent.displayGrid[tempX, tempY].state != tileState.NONE)
                         {
                             valid = false;
                         }

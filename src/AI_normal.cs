@@ -118,7 +118,7 @@ public class AI_normal : AI
             {
                 if (x >= 0 && x < gcOpponent.gridWidth && y >= 0 && y < gcOpponent.gridHeight
                     && !destList.Contains(new Vector2(x, y))
-                     && gcOpponent.displayGrid[x, y].state == tileState.NOTHING
+                     && gcOpponent.displayGrid[x, y].state == tileState.NONE
                     )
                 {
                     destList.Add(new Vector2(x, y));

@@ -285,7 +285,7 @@ public class CrossNetManager : MonoBehaviour {
 		{
 			// For Player1, a disconnect ends matchmaking and restores the lobby button. For any
 			// other player, it goes to UNetManager.
-			if(SWGM.shared.networkPlayer == NetworkPlayer.Player1)
+			if(SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_1)
 			{
 				AbortMatchMaking();
 			}
@@ -296,7 +296,7 @@ public class CrossNetManager : MonoBehaviour {
 		} 
 		else if (msg == "Client: PlayerDisconnected" || msg == "Client: Disconnected") 
 		{
-			if(SWGM.shared.networkPlayer == NetworkPlayer.Player1)
+			if(SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_1)
 			{
 				AbortMatchMaking();
 			}

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using DarkTonic.MasterAudio;
-using TNet;
+using Target = TNet.Target;
 
 /// <summary>
 /// HUD for both fleets, points, the online turn countdown and the opponent's profile.
@@ -102,7 +102,7 @@ public class IfaceEnemyFleetController : MonoBehaviour {
     ArrayList unViewedTiles = new ArrayList();
     for(int x = 0; x < gc.gridWidth; x++) {
       for(int y = 0; y < gc.gridHeight; y++) {
-        if(gc.displayGrid[x, y].state == GridTileState.unknown) {
+        if(gc.displayGrid[x, y].state == tileState.NONE) {
           unViewedTiles.Add(gc.displayGrid[x, y]);
         }
       }
@@ -305,7 +305,7 @@ public class IfaceEnemyFleetController : MonoBehaviour {
   /// it to exist first.
   /// </summary>
   public void SetEnemyProfile() {
-    if(SWGM.shared.networkPlayer != NETWORKPLAYER.NO_PLAYER) {
+    if(SWGM.shared.networkPlayer != NETWORKPLAYER.NONE) {
       PlayerController enemyPlayer = SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_1 ? SWGM.shared.msc.player_2 : SWGM.shared.msc.player_1;
 
       goEnemyProfile = (GameObject)Instantiate(Resources.Load("Prefabs/profile"));
@@ -334,7 +334,7 @@ public class IfaceEnemyFleetController : MonoBehaviour {
   /// false.
   /// </summary>
   public bool ShowEnemyProfile() {
-    if(SWGM.shared.networkPlayer != NETWORKPLAYER.NO_PLAYER) {
+    if(SWGM.shared.networkPlayer != NETWORKPLAYER.NONE) {
       MainSceneController msc = SWGM.shared.msc;
       if(msc.curPlayer == msc.player_1 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_2 ||
               msc.curPlayer == msc.player_2 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_1) {

@@ -3,7 +3,7 @@ using System.Collections;
 using DarkTonic.MasterAudio;
 using System;
 using System.Collections.Generic;
-using TNet;
+using Target = TNet.Target;
 using PrinoroMiniJSON;
 
 public class MainSceneController : MonoBehaviour

@@ -331,7 +331,7 @@ public class PageController : MonoBehaviour
             // && binds tighter than ||, so this reads as: auto flag, or an AI current player, or
             // an online game in GAMELOOP. It is only reached when an FSM delegate is set, so
             // without one the page always waits for a tap.
-            if (isAutoTransition == true || SWGM.shared.msc.curPlayer.ai != null || SWGM.shared.networkPlayer != NETWORKPLAYER.OFFLINE && SWGM.shared.msc.gameState == GameState.GAMELOOP && SWGM.shared.msc.gameState != GameState.GAMEOVER) {
+            if (isAutoTransition == true || SWGM.shared.msc.curPlayer.ai != null || SWGM.shared.networkPlayer != NETWORKPLAYER.NONE && SWGM.shared.msc.gameState == GameState.GAMELOOP && SWGM.shared.msc.gameState != GameState.GAMEOVER) {
                 isAutoTransition = false;
                 // TransitionOut clears this flag, so a tap during the AIWaitTime wait stops the
                 // coroutine from starting a second out transition.
@@ -395,7 +395,7 @@ public class PageController : MonoBehaviour
         if (this.isOnlyTransition == false)
         {
             // enable all touches na ingame objects but not for netzwork games ?      
-            if (SWGM.shared.networkPlayer == NETWORKPLAYER.OFFLINE || (SWGM.shared.msc.curPlayer == SWGM.shared.msc.player_1 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_1) || (SWGM.shared.msc.curPlayer == SWGM.shared.msc.player_2 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_2))
+            if (SWGM.shared.networkPlayer == NETWORKPLAYER.NONE || (SWGM.shared.msc.curPlayer == SWGM.shared.msc.player_1 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_1) || (SWGM.shared.msc.curPlayer == SWGM.shared.msc.player_2 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_2))
             {
                 // While the series alert is pending, touches stay off until BigWindowClosed turns
                 // them on after the window closes.

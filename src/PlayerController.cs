@@ -32,7 +32,7 @@ public class PlayerController : MonoBehaviour {
 		// single-player. Everywhere else ai stays null, which later code uses to tell a human side
 		// from an AI side.
 		if (string.Equals(name, "Player_2")) {
-			if (SWGM.shared.gameType == GAMETYPE.SINGLEPLAYER) {
+			if (SWGM.shared.gameType == GAMETYPE.GAME_AI) {
 				aiType = SWGM.shared.aiType;
 
 				// An AITYPE value outside these three leaves ai null, and the side is then treated

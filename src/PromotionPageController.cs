@@ -122,7 +122,7 @@ public class PromotionPageController : MonoBehaviour {
 			}
 		}
 		else {
-			if(SWGM.shared.gameType == GAMETYPE.GAME_SINGLE) {
+			if(SWGM.shared.gameType == GAMETYPE.GAME_AI) {
 				
 				if (SWGM.shared.aiType == AITYPE.Dumb) {
 					Dictionary<string,string> flurry = new Dictionary<string,string>();
@@ -417,7 +417,7 @@ public class PromotionPageController : MonoBehaviour {
 		tk2dCamera cam = FindObjectOfType(typeof(tk2dCamera)) as tk2dCamera;
 		
 		// Play-again is offered only for these types. Others get only Continue, centred at x = 0.
-		if(SWGM.shared.gameType == GAMETYPE.GAME_SINGLE
+		if(SWGM.shared.gameType == GAMETYPE.GAME_AI
 			|| SWGM.shared.gameType == GAMETYPE.GAME_HOTSEATED || SWGM.shared.gameType == GAMETYPE.GAME_WIFI || SWGM.shared.gameType == GAMETYPE.GAME_BLUETOOTH
 			|| SWGM.shared.gameType == GAMETYPE.GAME_ONLINE_WITH_FRIENDS) {
 			buttonPlayAgain.gameObject.SetActive(true);

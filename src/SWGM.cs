@@ -1228,7 +1228,7 @@ public class SWGM
     /// SeriesAlert, the call returns and the text is never shown. A window named SeriesAlert, a
     /// name ShowBigWindow applies when given windowName, is destroyed and replaced.
     /// </summary>
-    public void ShowProgWindow(string text, GameObject callbackReceiver, string callbackMethod)
+    public void ShowProgWindow(string text, GameObject callbackReceiver = null, string callbackMethod = null)
     {
         if (progWindow != null)
         {

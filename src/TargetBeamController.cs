@@ -108,7 +108,7 @@ public class TargetBeamController : MonoBehaviour {
 
 	public void AITweenToShotStart(GridTile targetTile)
 	{
-		if(SWGM.shared.gameType != GAMETYPE.AI)
+		if(SWGM.shared.gameType != GAMETYPE.GAME_AI)
 		{
 			// In non-AI games a shot is queued while a beam animation runs or when its index is
 			// not the next one; onBeamTweenComplete replays it.

@@ -34,11 +34,26 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
+		public RectTransform rectTransform { get { return GetComponent<RectTransform>() ?? gameObject.AddComponent<RectTransform>(); } }
 	}
 
 	public class Text : Graphic
 	{
 		public string text = "";
+		public int fontSize = 14;
+	}
+
+	public static class LayoutUtility
+	{
+		// A text's preferred width: its longest line at about half the font size per character.
+		public static float GetPreferredWidth(RectTransform rect)
+		{
+			Text t = rect.GetComponent<Text>();
+			if (t == null) return rect.rect.width;
+			int longest = 0;
+			foreach (string line in t.text.Split('\n')) longest = Math.Max(longest, line.Length);
+			return longest * t.fontSize * 0.5f;
+		}
 	}
 
 	public class Selectable : MonoBehaviour
@@ -59,6 +74,7 @@ namespace UnityEngine.UI
 		public class SubmitEvent : UnityEvent<string> { }
 		public class OnChangeEvent : UnityEvent<string> { }
 		public Text textComponent;
+		public Graphic placeholder;
 		public int characterLimit;
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public OnChangeEvent onValueChanged = new OnChangeEvent();

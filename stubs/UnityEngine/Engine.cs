@@ -27,7 +27,7 @@ namespace UnityEngine
 		public const float FrameTime = 1f / 30f;
 		public static string LoadedScene { get; private set; }
 		public static int LoadedSceneIndex { get; private set; }
-		public static bool QuitRequested { get; internal set; }
+		public static bool QuitRequested { get; set; }
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
 

@@ -157,6 +157,7 @@ namespace UnityEngine
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public Vector2 size { get { return new Vector2(width, height); } }
 		public bool Contains(Vector2 p) { return p.x >= x && p.x < x + width && p.y >= y && p.y < y + height; }
 	}
 
@@ -186,6 +187,27 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
+	}
+
+	public struct Matrix4x4
+	{
+		// Row-major 3x4 part of the matrix; the last row is always 0 0 0 1.
+		float[] m;
+		float[] M { get { return m ?? (m = new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0 }); } }
+		public static Matrix4x4 identity { get { return new Matrix4x4(); } }
+
+		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Vector3 x = q * new Vector3(s.x, 0, 0), y = q * new Vector3(0, s.y, 0), z = q * new Vector3(0, 0, s.z);
+			m = new float[] { x.x, y.x, z.x, pos.x, x.y, y.y, z.y, pos.y, x.z, y.z, z.z, pos.z };
+		}
+
+		public Vector3 MultiplyPoint(Vector3 p)
+		{
+			float[] a = M;
+			return new Vector3(a[0] * p.x + a[1] * p.y + a[2] * p.z + a[3], a[4] * p.x + a[5] * p.y + a[6] * p.z + a[7],
+				a[8] * p.x + a[9] * p.y + a[10] * p.z + a[11]);
+		}
 	}
 
 	public static class Mathf

@@ -56,9 +56,13 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			if (type == typeof(GameObject)) return Engine.Live().Where(g => g.activeInHierarchy).ToArray();
-			return Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
-				.Where(c => type.IsInstanceOfType(c) && c && (!(c is Behaviour) || ((Behaviour)c).enabled)).ToArray();
+			// The array is of the asked type, so `as T[]` works as in Unity.
+			Object[] found = type == typeof(GameObject) ? Engine.Live().Where(g => g.activeInHierarchy).ToArray()
+				: Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components)
+					.Where(c => type.IsInstanceOfType(c) && c && (!(c is Behaviour) || ((Behaviour)c).enabled)).ToArray();
+			Array typed = Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return (Object[])typed;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	}

@@ -131,3 +131,20 @@ namespace UnityEngine
 		}
 	}
 }
+
+namespace UnityEngine
+{
+	// A UI element's rectangle; the engine stand-in keeps it in local units around its position.
+	public class RectTransform : Component
+	{
+		public Rect rect = new Rect(0, 0, 100, 30);
+		public Vector3 anchoredPosition3D { get { return transform.localPosition; } set { transform.localPosition = value; } }
+	}
+
+	// Editor drawing: nothing is drawn here.
+	public static class Gizmos
+	{
+		public static Color color { get; set; }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+	}
+}
