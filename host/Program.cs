@@ -1,0 +1,120 @@
+// The start: a console program that does what the Unity player does for this game. It registers
+// the scenes and prefabs, loads StartScene, runs frames (30 a second) and takes typed commands from
+// standard input, one per line:
+//   click NAME | tap X Y | drag X1 Y1 X2 Y2 | key escape | type NAME TEXT | wait SECONDS | screen | quit
+// Options: --data DIR (the data folder), --fast (frames as fast as they go), --scene NAME (the first
+// scene), --tnet-server [--port N] (runs the TNet server stand-in instead of the game).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Program
+{
+	static readonly BlockingCollection<string> input = new BlockingCollection<string>();
+	static bool fast;
+	static float waitUntil;
+
+	static int Main(string[] args)
+	{
+		if (args.Length > 0 && args[0] == "--tnet-server") return TNet.ServerMain.Run(args.Skip(1).ToArray());
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+		string scene = "StartScene";
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--fast") fast = true;
+			else if (args[i] == "--data") Application.persistentDataPath = args[++i];
+			else if (args[i] == "--scene") scene = args[++i];
+		}
+		UnityEngine.Debug.Sink = line => Console.WriteLine(line);
+		Scenes.Register();
+		Thread reader = new Thread(() =>
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null) input.Add(line);
+			input.Add(null);
+		}) { IsBackground = true };
+		reader.Start();
+
+		Engine.LoadScene(scene);
+		Stopwatch clock = Stopwatch.StartNew();
+		long frame = 0;
+		while (!Engine.QuitRequested)
+		{
+			string line;
+			if (Time.realtimeSinceStartup >= waitUntil && input.TryTake(out line, fast ? Timeout.Infinite : 0))
+			{
+				if (line == null) break;
+				Command(line.Trim());
+			}
+			Engine.Step();
+			frame++;
+			if (!fast)
+			{
+				long ahead = (long)(frame * Engine.FrameTime * 1000) - clock.ElapsedMilliseconds;
+				if (ahead > 0) Thread.Sleep((int)ahead);
+			}
+		}
+		PlayerPrefs.Save();
+		return 0;
+	}
+
+	static void Command(string line)
+	{
+		if (line.Length == 0 || line.StartsWith("#")) return;
+		Console.WriteLine("> " + line);
+		string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		try
+		{
+			switch (w[0])
+			{
+				case "click": Click(line.Substring(6).Trim()); break;
+				case "tap": EasyTouch.RaiseTap(new Vector2(F(w[1]), F(w[2]))); break;
+				case "drag": EasyTouch.RaiseDrag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
+				case "key": Input.PressKey(w[1] == "escape" ? KeyCode.Escape : (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
+				case "type": Type(w[1], line.Substring(line.IndexOf(w[1], 5) + w[1].Length).Trim()); break;
+				case "wait": waitUntil = Time.realtimeSinceStartup + F(w[1]); break;
+				case "screen": Console.Write(Show.Screen()); break;
+				case "quit": Engine.QuitRequested = true; break;
+				default: Console.WriteLine("unknown command: " + w[0]); break;
+			}
+		}
+		catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+		{
+			Console.WriteLine("bad command: " + line);
+		}
+	}
+
+	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	// The named object that a player can reach: active, on screen first.
+	static GameObject Reach(string name)
+	{
+		return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.name == name)
+			.OrderBy(g => Show.OnScreen(g) ? 0 : 1).FirstOrDefault();
+	}
+
+	static void Click(string name)
+	{
+		GameObject go = Reach(name);
+		tk2dUIItem item = go == null ? null : go.GetComponent<tk2dUIItem>();
+		Button button = go == null ? null : go.GetComponent<Button>();
+		if (item != null && item.SimulateClick()) return;
+		if (button != null && button.interactable && button.isActiveAndEnabled) { button.Press(); return; }
+		Console.WriteLine("nothing to click named " + name);
+	}
+
+	static void Type(string name, string text)
+	{
+		GameObject go = Reach(name);
+		InputField field = go == null ? null : go.GetComponent<InputField>();
+		if (field == null) Console.WriteLine("no input field named " + name);
+		else field.Type(text);
+	}
+}

@@ -1,0 +1,43 @@
+// What a player would see: the texts, buttons, toggles and input fields on screen, and the boards
+// that the scene adds.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Show
+{
+	// Extra sections a scene prints, such as the two boards of MainScene.
+	public static readonly List<Func<string>> Sections = new List<Func<string>>();
+
+	public static bool OnScreen(GameObject g)
+	{
+		Camera cam = Camera.main;
+		if (cam == null) return true;
+		Vector3 p = cam.WorldToScreenPoint(g.transform.position);
+		return p.x >= -1 && p.x <= UnityEngine.Screen.width + 1 && p.y >= -1 && p.y <= UnityEngine.Screen.height + 1;
+	}
+
+	public static string Screen()
+	{
+		StringBuilder sb = new StringBuilder("== " + Application.loadedLevelName + " ==\n");
+		List<string> buttons = new List<string>();
+		foreach (GameObject g in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(OnScreen))
+		{
+			Text t = g.GetComponent<Text>();
+			InputField f = g.GetComponent<InputField>();
+			tk2dUIToggleControl toggle = g.GetComponent<tk2dUIToggleControl>();
+			if (f != null && f.enabled) sb.AppendLine("  [" + g.name + "] = \"" + f.text + "\"");
+			else if (t != null && t.enabled && t.text.Trim().Length > 0 && (t.transform.parent == null || t.transform.parent.GetComponent<InputField>() == null))
+				sb.AppendLine("  " + t.text.Replace("\n", " / "));
+			if (toggle != null && toggle.enabled) buttons.Add(g.name + (toggle.IsOn ? "[x]" : "[ ]"));
+			else if ((g.GetComponent<tk2dUIItem>() != null && g.GetComponent<tk2dUIItem>().enabled) || (g.GetComponent<Button>() != null && g.GetComponent<Button>().interactable))
+				buttons.Add(g.name);
+		}
+		if (buttons.Count > 0) sb.AppendLine("  buttons: " + string.Join(", ", buttons));
+		foreach (Func<string> section in Sections) sb.Append(section());
+		return sb.ToString();
+	}
+}
