@@ -102,6 +102,7 @@ static class Program
 
 	static void Click(string name)
 	{
+		if (DialogHelper.Press(name)) return;
 		GameObject go = Reach(name);
 		tk2dUIItem item = go == null ? null : go.GetComponent<tk2dUIItem>();
 		Button button = go == null ? null : go.GetComponent<Button>();

@@ -14,6 +14,8 @@ static class Show
 
 	public static bool OnScreen(GameObject g)
 	{
+		Vector3 scale = g.transform.lossyScale;
+		if (System.Math.Abs(scale.x) < 0.01f || System.Math.Abs(scale.y) < 0.01f) return false;
 		Camera cam = Camera.main;
 		if (cam == null) return true;
 		Vector3 p = cam.WorldToScreenPoint(g.transform.position);
@@ -30,8 +32,14 @@ static class Show
 			InputField f = g.GetComponent<InputField>();
 			tk2dUIToggleControl toggle = g.GetComponent<tk2dUIToggleControl>();
 			if (f != null && f.enabled) sb.AppendLine("  [" + g.name + "] = \"" + f.text + "\"");
-			else if (t != null && t.enabled && t.text.Trim().Length > 0 && (t.transform.parent == null || t.transform.parent.GetComponent<InputField>() == null))
-				sb.AppendLine("  " + t.text.Replace("\n", " / "));
+			else if (t != null && t.enabled && t.text.Trim().Length > 0 && g.name != "Label" && (t.transform.parent == null || t.transform.parent.GetComponent<InputField>() == null))
+			{
+				Transform label = t.transform.Find("Label");
+				sb.AppendLine("  " + (label != null ? label.GetComponent<Text>().text + " " : "") + t.text.Replace("\n", " / "));
+			}
+			tk2dBaseSprite sprite = g.GetComponent<tk2dBaseSprite>();
+			if (sprite != null && sprite.Collection != null && sprite.spriteId >= 0 && sprite.spriteId < sprite.Collection.spriteDefinitions.Count)
+				sb.AppendLine("  (" + g.name + ": " + sprite.Collection.spriteDefinitions[sprite.spriteId].name + ")");
 			if (toggle != null && toggle.enabled) buttons.Add(g.name + (toggle.IsOn ? "[x]" : "[ ]"));
 			else if ((g.GetComponent<tk2dUIItem>() != null && g.GetComponent<tk2dUIItem>().enabled) || (g.GetComponent<Button>() != null && g.GetComponent<Button>().interactable))
 				buttons.Add(g.name);
