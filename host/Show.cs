@@ -26,9 +26,18 @@ static class Show
 	{
 		StringBuilder sb = new StringBuilder("== " + Application.loadedLevelName + " ==\n");
 		List<string> buttons = new List<string>();
+		HashSet<Text> inRows = new HashSet<Text>();
 		foreach (GameObject g in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(OnScreen))
 		{
+			// A list row (statistics, players) prints its texts on one line.
+			if (g.GetComponent<DefaultListEntry>() != null || g.GetComponent<ListEntryPlayer>() != null)
+			{
+				Text[] cells = g.GetComponentsInChildren<Text>().Where(c => c.enabled && c.text.Trim().Length > 0).ToArray();
+				inRows.UnionWith(cells);
+				if (cells.Length > 0) sb.AppendLine("  " + string.Join(" ", cells.Select(c => c.text)));
+			}
 			Text t = g.GetComponent<Text>();
+			if (inRows.Contains(t)) t = null;
 			InputField f = g.GetComponent<InputField>();
 			tk2dUIToggleControl toggle = g.GetComponent<tk2dUIToggleControl>();
 			if (f != null && f.enabled) sb.AppendLine("  [" + g.name + "] = \"" + f.text + "\"");
