@@ -67,7 +67,7 @@ public partial class AI : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes over shooting for a player mid-game: only tiles still in the NOTHING state are added,
+    /// Takes over shooting for a player mid-game: only tiles still in the NONE state are added,
     /// because the rest were already shot. Unlike SetupAI, this does not call AdditionalSetup.
     /// </summary>
     public void SetupAIForForDisconnectedOpponent(PlayerController pc, PlayerController opponent)

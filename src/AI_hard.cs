@@ -151,7 +151,7 @@ public class AI_hard : AI_normal
 
     /// <summary>
     /// Looks at the 3x3 block around the hit, diagonals included. The hit itself is excluded
-    /// because it is not in the NOTHING state, and Contains prevents duplicates.
+    /// because it is not in the NONE state, and Contains prevents duplicates.
     /// </summary>
     private void AddSurroundingValidPoints(List<Vector2> destList, Vector2 sourcePoint)
     {
@@ -437,7 +437,7 @@ public class AI_hard : AI_normal
     }
 
     /// <summary>
-    /// Returns false once any on-board placement covers (xPos,yPos) on NOTHING tiles only. Since
+    /// Returns false once any on-board placement covers (xPos,yPos) on NONE (unshot) tiles only. Since
     /// pattern points are non-negative, every origin that can reach the target lies within one
     /// pattern size before it.
     /// </summary>
