@@ -1087,7 +1087,7 @@ public class SWNetworkManager : TNBehaviour {
     {
         TNManager.player.name = SWGM.shared.sgProfileName;
         SWDebug.Log("Connect");
-        TNManager.Connect("203.0.113.10", 5127);
+        TNManager.Connect(SWProjectSettings.TNet_serverAddress, SWProjectSettings.TNet_serverConnectPort);
         SWDebug.Log("Players:" + TNServerInstance.playerCount);
     }
 
