@@ -87,6 +87,7 @@ static partial class Scenes
 		ads.AddComponent<AdManager>();
 		ads.AddComponent<AdMobPlugin>();
 		Build.Obj("GooglePlayManager", null).AddComponent<GooglePlayManager>();
+		Build.Obj("SWGameCircleManager", null).AddComponent<SWGameCircleManager>();
 		Build.Obj("UniBillWrapper", null).AddComponent<UniBillWrapper>();
 		GameObject cn = Build.Obj("CrossNetManager", null);
 		cn.AddComponent<CrossNet>();

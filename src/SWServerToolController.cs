@@ -21,7 +21,7 @@ public class SWServerToolController : TNBehaviour {
 		GetPlayerList.gameObject.SetActive (false);
 		// These handlers replace any handler on the shared client for these two packet types.
 		TNManager.client.packetHandlers[(byte)TNet.Packet.ResponseChannelList] = OnChannelListResponse;
-		TNManager.client.packetHandlers[(byte)TNet.Packet.ResponseGetPlayerList] = OnPlayerListResponse;
+		TNManager.client.packetHandlers[(byte)TNet.Packet.ResponsePlayerList] = OnPlayerListResponse;
 
 	}
 	

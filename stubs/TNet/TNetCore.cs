@@ -22,8 +22,7 @@ namespace TNet
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return items.GetEnumerator(); }
 	}
 
-	/// <summary>Wire ids of the requests and responses that src sends or handles itself.
-	/// ResponseGetPlayerList is another name for ResponsePlayerList (the admin tool uses it).</summary>
+	/// <summary>Wire ids of the requests and responses that src sends or handles itself.</summary>
 	public enum Packet : byte
 	{
 		RequestSetAlias = 1,
@@ -31,7 +30,6 @@ namespace TNet
 		ResponseChannelList,
 		RequestPlayerList,
 		ResponsePlayerList,
-		ResponseGetPlayerList = ResponsePlayerList,
 		RequestGetPlayer,
 		ResponseGetPlayer,
 	}

@@ -66,12 +66,12 @@ namespace UnityEngine
 		public Texture2D texture { get { return Texture2D.FromBytes(bytes); } }
 		public bool isDone { get { return true; } }
 
-		// Fetched at once: a file:// path or an address that the settings point at.
+		// Fetched at once: a file:// path (a relative one from the program folder) or an address that the settings point at.
 		public WWW(string url)
 		{
 			try
 			{
-				if (url.StartsWith("file://")) bytes = File.ReadAllBytes(url.Substring(7));
+				if (url.StartsWith("file://")) bytes = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, url.Substring(7)));
 				else using (HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) })
 					bytes = http.GetByteArrayAsync(url).GetAwaiter().GetResult();
 			}
