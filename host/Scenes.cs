@@ -7,6 +7,7 @@ static partial class Scenes
 	{
 		Engine.RegisterScene("StartScene", BuildStartScene);
 		Engine.RegisterScene("MainScene", BuildMainScene);
+		Engine.RegisterScene("ServerTool", BuildServerTool);
 		RegisterStartPrefabs();
 		RegisterMainPrefabs();
 	}
