@@ -57,8 +57,8 @@ static partial class Scenes
 		Build.Button("ButtonNoAds", bar.transform, start, "buttonRemoveAds");
 
 		MatchmakingInterfaceController mm = Build.Obj("Matchmaking", top.transform, 0, -200).AddComponent<MatchmakingInterfaceController>();
-		mm.firstEntry = Series("SeriesAirBattle", mm.transform, 0);
-		mm.secondEntry = Series("SeriesSpaceBattle", mm.transform, -50);
+		mm.firstEntry = Series("AB", mm.transform, 0);
+		mm.secondEntry = Series("SB", mm.transform, -50);
 
 		GameObject friends = Build.Obj("SLFriendsList", top.transform, 0, -250);
 		SLFriendsList fl = Build.Add<SLFriendsList>(friends);
@@ -104,8 +104,9 @@ static partial class Scenes
 
 	static MatchmakingSeriesController Series(string name, Transform parent, float y)
 	{
-		GameObject go = Build.Obj(name, parent, 0, y);
+		GameObject go = Build.Obj("Series" + name, parent, 0, y);
 		MatchmakingSeriesController s = Build.Add<MatchmakingSeriesController>(go);
+		s.toggle.name = "Toggle" + name;
 		Build.Toggle(s.toggle, go, "toggleSeries");
 		Art(s.icon);
 		return s;
