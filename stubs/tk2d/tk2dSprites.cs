@@ -35,8 +35,10 @@ public class tk2dBaseSprite : MonoBehaviour
 {
 	public Color color = Color.white;
 	public Vector3 scale = Vector3.one;
-	// Untrimmed size of the current sprite in world units before scale, centred on the origin.
+	// Untrimmed size of the current sprite in world units before scale.
 	public Vector2 size;
+	// Centre of the mesh relative to the object's origin (the sprite's anchor), before scale.
+	public Vector2 offset;
 	int id;
 
 	public tk2dSpriteCollectionData Collection { get; set; }
@@ -63,8 +65,9 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	protected virtual Vector2 MeshSize { get { return size; } }
 
-	// Local-space bounds of the mesh: sprite size times the sprite's scale (not the transform's).
-	public Bounds GetBounds() { return new Bounds(Vector3.zero, Vector3.Scale(MeshSize, scale)); }
+	// Local-space bounds of the mesh: sprite size and anchor offset times the sprite's scale (not
+	// the transform's).
+	public Bounds GetBounds() { return new Bounds(Vector3.Scale(offset, scale), Vector3.Scale(MeshSize, scale)); }
 	public Bounds GetUntrimmedBounds() { return GetBounds(); }
 
 	// A new object with a sprite of type T showing the region of the texture, in a new one-sprite
