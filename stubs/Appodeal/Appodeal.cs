@@ -15,18 +15,14 @@ namespace AppodealAds.Unity.Api
         /// <summary>Every call in order, e.g. "initialize INTERSTITIAL|BANNER_TOP", "show INTERSTITIAL", "hide BANNER_TOP".</summary>
         public static readonly List<string> Requests = new List<string>();
 
-        static IBannerAdListener bannerListener;
-        static IInterstitialAdListener interstitialListener;
-        static INonSkippableVideoAdListener nonSkippableListener;
-        static ISkippableVideoAdListener skippableListener;
-
         public static void initialize(string appKey, int adTypes) { Record("initialize " + Types(adTypes)); }
         public static void setTesting(bool testing) { Record("setTesting " + testing); }
         public static void setLogging(bool logging) { Record("setLogging " + logging); }
-        public static void setBannerCallbacks(IBannerAdListener listener) { bannerListener = listener; }
-        public static void setInterstitialCallbacks(IInterstitialAdListener listener) { interstitialListener = listener; }
-        public static void setNonSkippableVideoCallbacks(INonSkippableVideoAdListener listener) { nonSkippableListener = listener; }
-        public static void setSkippableVideoCallbacks(ISkippableVideoAdListener listener) { skippableListener = listener; }
+        // No ad is ever loaded or shown, so the listeners are never called back.
+        public static void setBannerCallbacks(IBannerAdListener listener) { }
+        public static void setInterstitialCallbacks(IInterstitialAdListener listener) { }
+        public static void setNonSkippableVideoCallbacks(INonSkippableVideoAdListener listener) { }
+        public static void setSkippableVideoCallbacks(ISkippableVideoAdListener listener) { }
         public static void show(int adTypes) { Record("show " + Types(adTypes)); }
         public static void hide(int adTypes) { Record("hide " + Types(adTypes)); }
 

@@ -9,10 +9,10 @@ public class FlurryAgent
     static readonly FlurryAgent instance = new FlurryAgent();
     public static FlurryAgent Instance { get { return instance; } }
 
-    /// <summary>Recorded in order, e.g. "quickchat {emoji=3}", "session start".</summary>
+    /// <summary>Recorded in order, e.g. "init", "session start", "quickchat {emoji=3}", "session end".</summary>
     public static readonly List<string> Events = new List<string>();
 
-    public void init(string apiKey) { Debug.Log("Flurry: init"); }
+    public void init(string apiKey) { Record("init"); }
     public void onStartSession() { Record("session start"); }
     public void onEndSession() { Record("session end"); }
     public void logEvent(string eventId) { Record(eventId); }
