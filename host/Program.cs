@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,6 +20,7 @@ static class Program
 	static readonly BlockingCollection<string> input = new BlockingCollection<string>();
 	static bool fast;
 	static float waitUntil;
+	static volatile bool killed;
 
 	static int Main(string[] args)
 	{
@@ -41,12 +43,24 @@ static class Program
 			input.Add(null);
 		}) { IsBackground = true };
 		reader.Start();
+		// A phone ends an app only after it went to the background: a kill (SIGTERM) pauses the game
+		// and takes its focus away, then the process ends.
+		using PosixSignalRegistration term = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; killed = true; input.Add(""); });
 
 		Engine.LoadScene(scene);
 		Stopwatch clock = Stopwatch.StartNew();
 		long frame = 0;
 		while (!Engine.QuitRequested)
 		{
+			if (killed)
+			{
+				foreach (GameObject g in UnityEngine.Object.FindObjectsOfType<GameObject>())
+				{
+					g.SendMessage("OnApplicationPause", true, SendMessageOptions.DontRequireReceiver);
+					g.SendMessage("OnApplicationFocus", false, SendMessageOptions.DontRequireReceiver);
+				}
+				break;
+			}
 			string line;
 			if (Time.realtimeSinceStartup >= waitUntil && input.TryTake(out line, fast ? Timeout.Infinite : 0))
 			{
@@ -61,7 +75,7 @@ static class Program
 				if (ahead > 0) Thread.Sleep((int)ahead);
 			}
 		}
-		PlayerPrefs.Save();
+		if (killed) PlayerPrefs.Save(); else Engine.Quit();
 		return 0;
 	}
 

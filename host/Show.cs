@@ -41,13 +41,15 @@ static class Show
 			InputField f = g.GetComponent<InputField>();
 			tk2dUIToggleControl toggle = g.GetComponent<tk2dUIToggleControl>();
 			if (f != null && f.enabled) sb.AppendLine("  [" + g.name + "] = \"" + f.text + "\"");
-			else if (t != null && t.enabled && t.text.Trim().Length > 0 && g.name != "Label" && (t.transform.parent == null || t.transform.parent.GetComponent<InputField>() == null))
+			else if (t != null && t.enabled && t.color.a > 0.01f && t.text.Trim().Length > 0 && g.name != "Label" && (t.transform.parent == null || t.transform.parent.GetComponent<InputField>() == null))
 			{
 				Transform label = t.transform.Find("Label");
 				sb.AppendLine("  " + (label != null ? label.GetComponent<Text>().text + " " : "") + t.text.Replace("\n", " / "));
 			}
 			tk2dBaseSprite sprite = g.GetComponent<tk2dBaseSprite>();
-			if (sprite != null && sprite.Collection != null && sprite.spriteId >= 0 && sprite.spriteId < sprite.Collection.spriteDefinitions.Count)
+			Renderer shown = g.GetComponent<Renderer>();
+			if (sprite != null && sprite.Collection != null && sprite.spriteId >= 0 && sprite.spriteId < sprite.Collection.spriteDefinitions.Count
+				&& (shown == null || shown.enabled) && !string.IsNullOrEmpty(sprite.Collection.spriteDefinitions[sprite.spriteId].name))
 				sb.AppendLine("  (" + g.name + ": " + sprite.Collection.spriteDefinitions[sprite.spriteId].name + ")");
 			if (toggle != null && toggle.enabled) buttons.Add(g.name + (toggle.IsOn ? "[x]" : "[ ]"));
 			else if ((g.GetComponent<tk2dUIItem>() != null && g.GetComponent<tk2dUIItem>().enabled) || (g.GetComponent<Button>() != null && g.GetComponent<Button>().interactable))

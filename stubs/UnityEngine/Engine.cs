@@ -261,6 +261,17 @@ namespace UnityEngine
 
 		internal static void RequestScene(string name) { pendingScene = name; }
 
+		// The player quits: OnApplicationQuit reaches every script, then every object goes (OnDisable,
+		// OnDestroy) and PlayerPrefs are written.
+		public static void Quit()
+		{
+			foreach (GameObject go in Live())
+				foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList())
+					if (mb) Call(mb, "OnApplicationQuit", null, false);
+			foreach (GameObject go in Live().Where(g => g.transform.parent == null)) DestroyNow(go);
+			PlayerPrefs.Save();
+		}
+
 		// Loads a registered scene now: every object not kept by DontDestroyOnLoad goes, the builder
 		// makes the new ones, and their Awake and OnEnable run once all of them are there.
 		public static void LoadScene(string name)
