@@ -33,7 +33,10 @@ public class StartSceneTests
 	public void OptionsAreKeptAfterARestart()
 	{
 		string data = HostRun.NewData();
-		HostRun.Run(data, "wait 2", "click ButtonOptions", "wait 2", "click checkboxSound", "click checkboxChat", "wait 1");
+		string first = HostRun.Run(data, "wait 2", "click ButtonOptions", "wait 2", "click checkboxSound", "click checkboxChat",
+			"click buttonShare", "click buttonFacebook", "wait 1");
+		Assert.Contains("Share: Tell your friends about Fleet Battle!", first);
+		Assert.Contains("[OpenURL] https://www.facebook.com/", first);
 		string screen = HostRun.LastScreen(HostRun.Run(data, "wait 2", "click ButtonOptions", "wait 2", "screen"));
 		Assert.Contains("checkboxSound[ ], checkboxMusic[x], checkboxChat[ ]", screen);
 	}
