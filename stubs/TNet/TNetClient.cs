@@ -12,6 +12,7 @@ using System.Reflection;
 using System.Threading;
 using TNet;
 using UnityEngine;
+using Deferred = System.Collections.Generic.KeyValuePair<int, System.Action>;
 
 namespace TNet
 {
@@ -120,7 +121,7 @@ public class TNManager : MonoBehaviour
 	static bool connecting, inChannel;
 	static int hostID;
 	static UdpClient udp;
-	static readonly System.Collections.Generic.Queue<Action> deferred = new System.Collections.Generic.Queue<Action>();
+	static readonly System.Collections.Generic.Queue<Deferred> deferred = new System.Collections.Generic.Queue<Deferred>();
 	static readonly System.Collections.Generic.Dictionary<string, MethodInfo> methods = new System.Collections.Generic.Dictionary<string, MethodInfo>();
 
 	public static GameClient client { get; } = new GameClient();
@@ -145,7 +146,7 @@ public class TNManager : MonoBehaviour
 	void Update()
 	{
 		client.Drain(f => { try { Process(f); } catch (Exception e) { Debug.LogException(e); } });
-		while (deferred.Count > 0) deferred.Dequeue()();
+		while (deferred.Count > 0 && deferred.Peek().Key < Time.frameCount) deferred.Dequeue().Value();
 	}
 
 	/// <summary>"host" or "host:port"; without a port the local server port 5127 is used.</summary>
@@ -168,14 +169,14 @@ public class TNManager : MonoBehaviour
 		client.Open(address, port, Wire.Frame(Wire.Hello, w => { w.Write(player.name ?? ""); Serialization.WriteObject(w, data); }));
 	}
 
-	/// <summary>Closes the connection; OnNetworkLeaveChannel and OnNetworkDisconnect follow once the
-	/// current network message (if any) is handled, from TNManager.Update.</summary>
+	/// <summary>Closes the connection; OnNetworkLeaveChannel and OnNetworkDisconnect follow in a later
+	/// frame, as the closed socket is noticed (after a scene load asked for in the same frame).</summary>
 	public static void Disconnect()
 	{
 		bool was = isConnected, wasIn = inChannel;
 		client.Close();
 		ResetState();
-		if (was) deferred.Enqueue(() => { if (wasIn) Broadcast("OnNetworkLeaveChannel"); Broadcast("OnNetworkDisconnect"); });
+		if (was) deferred.Enqueue(new Deferred(Time.frameCount + 1, () => { if (wasIn) Broadcast("OnNetworkLeaveChannel"); Broadcast("OnNetworkDisconnect"); }));
 	}
 
 	static void ResetState()
