@@ -3,7 +3,9 @@
 // standard input, one per line:
 //   click NAME | tap X Y | drag X1 Y1 X2 Y2 | key escape | type NAME TEXT | wait SECONDS | screen | quit
 // Options: --data DIR (the data folder), --fast (frames as fast as they go), --scene NAME (the first
-// scene), --tnet-server [--port N] (runs the TNet server stand-in instead of the game).
+// scene), --seed N (the same random numbers each run), --set FIELD=VALUE (a settings field for this
+// run, e.g. --set _useUNetAndCrossNet=true), --tnet-server [--port N] (runs the TNet server
+// stand-in instead of the game).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -33,9 +35,11 @@ static class Program
 			if (args[i] == "--fast") fast = true;
 			else if (args[i] == "--data") Application.persistentDataPath = args[++i];
 			else if (args[i] == "--scene") scene = args[++i];
+			else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
 		}
 		UnityEngine.Debug.Sink = line => Console.WriteLine(line);
 		Scenes.Register();
+		for (int i = 0; i < args.Length - 1; i++) if (args[i] == "--set") Set(args[++i]);
 		Thread reader = new Thread(() =>
 		{
 			string line;
@@ -106,6 +110,16 @@ static class Program
 	}
 
 	static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	// --set FIELD=VALUE: a [SerializeField] field of the settings asset, for this run only.
+	static void Set(string assignment)
+	{
+		int eq = assignment.IndexOf('=');
+		System.Reflection.FieldInfo f = eq < 0 ? null : typeof(SWProjectSettings).GetField(assignment.Substring(0, eq), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+		if (f == null) { Console.WriteLine("no setting named " + assignment); return; }
+		string v = assignment.Substring(eq + 1);
+		f.SetValue(SWProjectSettings.Instance, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v, true) : Convert.ChangeType(v, f.FieldType, CultureInfo.InvariantCulture));
+	}
 
 	// The named object that a player can reach: active, on screen first.
 	static GameObject Reach(string name)

@@ -17,7 +17,7 @@ public partial class AI : MonoBehaviour
     public virtual void AdditionalSetup() { }
     public virtual GridTile GetTargetTile()
     {
-        GridTile tile = availableTiles[Random.Range(0, availableTiles.Count - 1)];
+        GridTile tile = availableTiles[Random.Range(0, availableTiles.Count)];
         availableTiles.Remove(tile);
         return tile;
     }

@@ -140,7 +140,7 @@ public class AI_hard : AI_normal
         // had no free tile.
         if (destTile == null)
         {
-            PTP randomPoint = bestTargetPoints[Random.Range(0, bestTargetPoints.Count - 1)];
+            PTP randomPoint = bestTargetPoints[Random.Range(0, bestTargetPoints.Count)];
             destTile = gcOpponent.displayGrid[(int)randomPoint.position.x, (int)randomPoint.position.y];
         }
 

@@ -78,7 +78,7 @@ public class AI_normal : AI
         // No open hits, so a random tile is chosen.
         if (hitlist.Count == 0)
         {
-            tile = availableTiles[Random.Range(0, availableTiles.Count - 1)];
+            tile = availableTiles[Random.Range(0, availableTiles.Count)];
             availableTiles.Remove(tile);
         }
         else
@@ -104,7 +104,7 @@ public class AI_normal : AI
         List<PTP> bestTargetPoints = CreateBestTargetPointsList(possibleTargetList);
 
         // If no free tile borders any hit, bestTargetPoints is empty and indexing throws.
-        PTP randomPoint = bestTargetPoints[Random.Range(0, bestTargetPoints.Count - 1)];
+        PTP randomPoint = bestTargetPoints[Random.Range(0, bestTargetPoints.Count)];
         GridTile destTile = gcOpponent.displayGrid[(int)randomPoint.position.x, (int)randomPoint.position.y];
 
         return destTile;

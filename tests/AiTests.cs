@@ -30,4 +30,24 @@ public class AiTests
 			"0,2 0,1 0,0 1,0 w2 h3",
 		}, ship.aiListShipPatterns.Select(Points));
 	}
+
+	[Fact]
+	public void TheComputersRandomShotCanFallOnEveryFreeTile()
+	{
+		GameObject go = new GameObject("Opponent");
+		go.SetActive(false);
+		GridController grid = go.AddComponent<GridController>();
+		grid.gridWidth = 2;
+		grid.gridHeight = 1;
+		grid.displayGrid = new GridTile[,] { { new GridTile { x = 0 } }, { new GridTile { x = 1 } } };
+		AI ai = go.AddComponent<AI>();
+		ai.gcOpponent = grid;
+		HashSet<int> first = new HashSet<int>();
+		for (int i = 0; i < 40; i++)
+		{
+			ai.SetupAI();
+			first.Add(ai.GetTargetTile().x);
+		}
+		Assert.Equal(new[] { 0, 1 }, first.OrderBy(x => x));
+	}
 }
