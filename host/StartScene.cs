@@ -68,6 +68,7 @@ static partial class Scenes
 		Build.Wire(fl.buttonRefresh, friends, "ButtonRefresh");
 		Build.Wire(fl.buttonDelete, friends, "ButtonDelete");
 		Build.Wire(fl.buttonInvite, friends, "ButtonSendInvitation");
+		Build.Label("Text", fl.buttonInvite.transform, "");
 		Build.Toggle(fl.toggleOnline, friends, "ToggleOnlineFriends");
 		GameObject share = Build.Obj("SharePopUp", center.transform, 0, 0, -140);
 		SWSharePopUpController sp = Build.Add<SWSharePopUpController>(share);
@@ -196,6 +197,35 @@ static partial class Scenes
 		});
 		Resources.Register("Prefabs/WindowProg", () => Window("WindowProg"));
 		Resources.Register("Prefabs/WindowBig", () => Window("WindowBig"));
+		// The LAN game list: a row per server found, named by its index, with a child "Text".
+		Resources.Register("Prefabs/SLSelectNetworkGame", () =>
+		{
+			GameObject go = Build.Obj("SLSelectNetworkGame", null);
+			go.tag = "window";
+			SLSelectNetworkGameController c = Build.Add<SLSelectNetworkGameController>(go);
+			Scroll(c.scrollableArea, c.templateButton);
+			Build.Wire(c.templateButton.AddComponent<tk2dUIItem>(), go, "listButtonPressed");
+			Build.Label("Text", c.templateButton.transform, "");
+			c.textInfo.text = "searching...";
+			Build.Button("ButtonRefresh", go.transform, go, "refreshButtonPressed", -100, -200);
+			Build.Button("ButtonClose", go.transform, go, "buttonClose", 100, -200);
+			return go;
+		});
+		// The friend search: a name field (its end of edit searches, as the scene bound it to the open
+		// window), the players found as rows like the friends list's, add and close.
+		Resources.Register("Prefabs/SLSearchFriends", () =>
+		{
+			GameObject go = Build.Obj("SLSearchFriends", null);
+			go.tag = "window";
+			SLSearchFriends s = Build.Add<SLSearchFriends>(go);
+			Scroll(s.scrollableArea, s.templateButton);
+			PlayerEntry(s.templateButton);
+			Build.Wire(s.templateButton.GetComponent<tk2dUIItem>(), go, "ButtonListElement");
+			Build.Wire(s.buttonAdd, go, "ButtonAddFriend");
+			Build.Button("ButtonClose", go.transform, go, "ButtonClose", 100, -200);
+			s.inputField.onEndEdit.AddListener(text => SLSearchFriends.current.OnSearchFriend(text));
+			return go;
+		});
 	}
 
 	// The profile card; editable, it has the name field and the flag button.

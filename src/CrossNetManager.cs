@@ -269,6 +269,7 @@ public class CrossNetManager : MonoBehaviour {
 			if(isHost == false)
 			{
 				UNetManager.current.networkState = SWNetworkState.connectionRunning;
+				UNetManager.current.RegisterRPCHandlers();
 				SWNetworkManager.current.UNet_OnPlayerConnectedToServer(2);
 			}
 		}
@@ -278,6 +279,7 @@ public class CrossNetManager : MonoBehaviour {
 			{
 				connections++;
 				UNetManager.current.networkState = SWNetworkState.connectionRunning;
+				UNetManager.current.RegisterRPCHandlers();
 				SWNetworkManager.current.UNet_OnPlayerConnectedToServer(1);
 			}
 		}

@@ -46,7 +46,7 @@ public class SWGameCircleManager : MonoBehaviour
 
             // NOTE: We should not trust this values from the client side e.g. updating scores. Use this for alias, portraits.
             SWGM.PrimarySocialId = "amz_" + obj.player.playerId; // for Amazon
-            CloudManager.OnSocialPlatformLoggedIn(obj.player.playerId);
+            CloudManager.OnSocialPlatformLoggedIn(SWGM.PrimarySocialId);
         };
 
         // Handlers are attached before Init so a ready event raised during initialization reaches

@@ -55,16 +55,19 @@ sealed class HostCopy : IDisposable
 	readonly StringBuilder output = new StringBuilder();
 	public readonly string Data;
 
-	public HostCopy(string data = null)
+	// args: more options of the start command; env: environment variables (e.g. the sign-in's player).
+	public HostCopy(string data = null, string args = "", params (string name, string value)[] env)
 	{
 		Data = data ?? HostRun.NewData();
-		p = Process.Start(new ProcessStartInfo("dotnet", "FleetBattleHost.dll --data " + Data)
+		ProcessStartInfo psi = new ProcessStartInfo("dotnet", "FleetBattleHost.dll --data " + Data + " " + args)
 		{
 			WorkingDirectory = AppContext.BaseDirectory,
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true,
 			UseShellExecute = false,
-		});
+		};
+		foreach (var (name, value) in env) psi.Environment[name] = value;
+		p = Process.Start(psi);
 		p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
 		p.BeginOutputReadLine();
 	}

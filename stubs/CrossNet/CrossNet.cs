@@ -40,7 +40,7 @@ public class CrossNet : MonoBehaviour
 		public override void Deserialize(NetworkReader reader) { name = reader.ReadString(); }
 	}
 
-	// The "port mapping" on loopback: the match port can be opened when no one else holds it.
+	// The "port mapping" on loopback: the match port can be opened when no one listens on it.
 	void Start()
 	{
 		NetLoop.Ensure();
@@ -49,8 +49,8 @@ public class CrossNet : MonoBehaviour
 		NetworkManager nm = Manager;
 		if (nm != null && !NetworkServer.active)
 		{
-			try { TcpListener l = new TcpListener(IPAddress.Loopback, nm.networkPort); l.Start(); l.Stop(); upnpStatus = true; }
-			catch (SocketException) { upnpStatus = false; }
+			try { using (TcpClient c = new TcpClient()) c.Connect(IPAddress.Loopback, nm.networkPort); upnpStatus = false; }
+			catch (SocketException) { upnpStatus = true; }
 		}
 		upnpDone = true;
 	}
@@ -83,6 +83,7 @@ public class CrossNet : MonoBehaviour
 	{
 		NetworkManager nm = Manager;
 		if (nm.StartHost() == null) { Say("Server: Disconnected"); return; }
+		DontDestroyOnLoad(gameObject);   // the match outlives the lobby scene
 		hosting = true;
 		NetworkServer.RegisterHandler(PrefabRequest, OnPrefabRequest);
 		match = new Dictionary<string, string>(data.fields);
@@ -102,6 +103,7 @@ public class CrossNet : MonoBehaviour
 		nm.networkAddress = data["ip"];
 		nm.networkPort = int.Parse(data["port"]);
 		joining = true;
+		DontDestroyOnLoad(gameObject);
 		NetworkClient c = nm.StartClient();
 		c.RegisterHandler(GameFull, m => Say("Client: GameFull"));
 	}

@@ -215,20 +215,27 @@ namespace UnityEngine
 			EndOfFrame();
 		}
 
+		// Objects destroyed during the frame go, and so do those that the new scene's Awake destroyed.
 		static void EndOfFrame()
+		{
+			DestroyDue();
+			if (pendingScene != null)
+			{
+				string s = pendingScene;
+				pendingScene = null;
+				LoadScene(s);
+				DestroyDue();
+			}
+			Input.EndFrame();
+		}
+
+		static void DestroyDue()
 		{
 			foreach (var d in toDestroy.Where(d => Time.time >= d.Value).ToList())
 			{
 				toDestroy.Remove(d);
 				if (d.Key) DestroyNow(d.Key);
 			}
-			if (pendingScene != null)
-			{
-				string s = pendingScene;
-				pendingScene = null;
-				LoadScene(s);
-			}
-			Input.EndFrame();
 		}
 
 		internal static void QueueDestroy(Object obj, float t) { toDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
