@@ -4,8 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Net.NetworkInformation;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -49,8 +48,7 @@ public class CrossNet : MonoBehaviour
 		NetworkManager nm = Manager;
 		if (nm != null && !NetworkServer.active)
 		{
-			try { using (TcpClient c = new TcpClient()) c.Connect(IPAddress.Loopback, nm.networkPort); upnpStatus = false; }
-			catch (SocketException) { upnpStatus = true; }
+			upnpStatus = !Array.Exists(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners(), ep => ep.Port == nm.networkPort);
 		}
 		upnpDone = true;
 	}
