@@ -1,10 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -140,35 +138,6 @@ public class FriendsTests
 		});
 	}
 
-	// A copy with frames as fast as they go, driven a batch of commands at a time: Do returns what
-	// the batch printed (a marker line ends it).
-	sealed class Fast : IDisposable
-	{
-		readonly Process p;
-		int n;
-		public Fast(string args, params (string name, string value)[] env)
-		{
-			ProcessStartInfo psi = new ProcessStartInfo("dotnet", "FleetBattleHost.dll --fast --data " + HostRun.NewData() + " " + args)
-				{ WorkingDirectory = AppContext.BaseDirectory, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-			foreach (var (name, value) in env) psi.Environment[name] = value;
-			p = Process.Start(psi);
-		}
-		public string Do(params string[] commands)
-		{
-			string mark = "END" + ++n;
-			p.StandardInput.Write(string.Join("\n", commands) + "\n" + mark + "\n");
-			p.StandardInput.Flush();
-			StringBuilder sb = new StringBuilder();
-			for (string l; (l = p.StandardOutput.ReadLine()) != null && l != "unknown command: " + mark;) sb.AppendLine(l);
-			return sb.ToString();
-		}
-		public void Dispose()
-		{
-			try { p.StandardInput.Write("quit\n"); p.StandardInput.Close(); if (!p.WaitForExit(10000)) p.Kill(); } catch (Exception) { }
-			p.Dispose();
-		}
-	}
-
 	// Job 21, sign-in and the cloud profile, on the Amazon build (GameCircle): the sign-in fills the
 	// empty profile name and the end of a game uploads the profile under the social id ("amz_" and
 	// the player's id); a fresh data folder signed in as the same player gets it back, the same
@@ -177,8 +146,8 @@ public class FriendsTests
 	public void Job21_SignInNamesTheProfileAndTheCloudBringsItBackIntoAFreshDataFolder()
 	{
 		string cloud = HostRun.NewData(), amazon = "--seed 3 --set _androidVersion=Amazon", s;
-		Func<string, string, Fast> carol = (args, dir) => new Fast(args, ("FLEETBATTLE_PLAYER_ID", "carol-7"), ("FLEETBATTLE_PLAYER_NAME", "Carol"), ("FLEETBATTLE_CLOUD_PATH", dir));
-		using (Fast c = carol(amazon, cloud))
+		Func<string, string, HostBatch> carol = (args, dir) => new HostBatch(HostRun.NewData(), args, ("FLEETBATTLE_PLAYER_ID", "carol-7"), ("FLEETBATTLE_PLAYER_NAME", "Carol"), ("FLEETBATTLE_CLOUD_PATH", dir));
+		using (HostBatch c = carol(amazon, cloud))
 		{
 			Assert.Contains("[ifName] = \"Carol\"", c.Do("wait 3", "click ButtonStart", "wait 2", "screen"));
 			// A game against the computer to its end, the name changed first. Carol fires beside a hit
@@ -196,9 +165,9 @@ public class FriendsTests
 			}
 		}
 		Assert.True(File.Exists(Path.Combine(cloud, "amz_carol-7.json")), "nothing uploaded for amz_carol-7");
-		using (Fast again = carol(amazon, cloud))
+		using (HostBatch again = carol(amazon, cloud))
 			Assert.Matches("(?s)\\[ifName\\] = \"Captain Carol\".*(Won|Lost): 1", again.Do("wait 3", "click ButtonStart", "wait 2", "screen"));
-		using (Fast google = carol("", cloud))
+		using (HostBatch google = carol("", cloud))
 			Assert.Matches("(?s)\\[ifName\\] = \"Carol\".*Won: 0.*Lost: 0", google.Do("wait 3", "click ButtonStart", "wait 2", "screen"));
 	}
 }

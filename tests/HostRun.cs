@@ -47,6 +47,39 @@ static class HostRun
 	}
 }
 
+// A copy with frames as fast as they go, driven a batch of commands at a time: Do returns what
+// the batch printed (a marker line ends it).
+sealed class HostBatch : IDisposable
+{
+	readonly Process p;
+	int n;
+
+	// args: more options of the start command; env: environment variables (e.g. the sign-in's player).
+	public HostBatch(string data, string args, params (string name, string value)[] env)
+	{
+		ProcessStartInfo psi = new ProcessStartInfo("dotnet", "FleetBattleHost.dll --fast --data " + data + " " + args)
+			{ WorkingDirectory = AppContext.BaseDirectory, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		foreach (var (name, value) in env) psi.Environment[name] = value;
+		p = Process.Start(psi);
+	}
+
+	public string Do(params string[] commands)
+	{
+		string mark = "END" + ++n;
+		p.StandardInput.Write(string.Join("\n", commands) + "\n" + mark + "\n");
+		p.StandardInput.Flush();
+		StringBuilder sb = new StringBuilder();
+		for (string l; (l = p.StandardOutput.ReadLine()) != null && l != "unknown command: " + mark;) sb.AppendLine(l);
+		return sb.ToString();
+	}
+
+	public void Dispose()
+	{
+		try { p.StandardInput.Write("quit\n"); p.StandardInput.Close(); if (!p.WaitForExit(10000)) p.Kill(); } catch (Exception) { }
+		p.Dispose();
+	}
+}
+
 // A copy of the game run in real time (network play needs it), fed commands while it runs, so
 // that several copies play together.
 sealed class HostCopy : IDisposable

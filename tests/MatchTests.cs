@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -15,33 +13,6 @@ using Object = UnityEngine.Object;
 // in-process on the host's own scenes.
 public class MatchTests : IDisposable
 {
-	// ---- the start command, driven a batch of commands at a time (a marker line ends a batch) ----
-	sealed class Game : IDisposable
-	{
-		readonly Process p;
-		int n;
-		public Game(string data, int seed)
-		{
-			p = Process.Start(new ProcessStartInfo("dotnet", "FleetBattleHost.dll --fast --seed " + seed + " --data " + data)
-				{ WorkingDirectory = AppContext.BaseDirectory, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false });
-		}
-		public string Do(params string[] commands)
-		{
-			string mark = "END" + ++n;
-			p.StandardInput.Write(string.Join("\n", commands) + "\n" + mark + "\n");
-			p.StandardInput.Flush();
-			StringBuilder sb = new StringBuilder();
-			for (string l; (l = p.StandardOutput.ReadLine()) != null && l != "unknown command: " + mark;) sb.AppendLine(l);
-			return sb.ToString();
-		}
-		public string Screen(double wait = 0.5) { return Do("wait " + wait, "screen"); }
-		public void Dispose()
-		{
-			try { p.StandardInput.Write("quit\n"); p.StandardInput.Close(); if (!p.WaitForExit(10000)) p.Kill(); } catch (Exception) { }
-			p.Dispose();
-		}
-	}
-
 	// From the title through the menus to ship placement, then more commands.
 	static string[] ToPlacement(string menu, string mode, params string[] more)
 	{
@@ -111,14 +82,14 @@ public class MatchTests : IDisposable
 	[Fact]
 	public void Job6_AMatchAgainstTheComputerGoesTurnByTurnToGameOver()
 	{
-		using (Game g = new Game(HostRun.NewData(), 2))
+		using (HostBatch g = new HostBatch(HostRun.NewData(), "--seed 2"))
 		{
 			g.Do(ToPlacement("ButtonSingleplayer", "ButtonHard", "click ButtonAuto", "wait 0.5", "click ButtonStart", "wait 3"));
 			string s = "", turn = "";
 			int handovers = 0;
 			for (int i = 0; i < 1500 && !State(s).StartsWith("GAMEOVER"); i++)
 			{
-				s = g.Screen();
+				s = g.Do("wait 0.5", "screen");
 				if (turn.EndsWith("Player_1") && State(s).EndsWith("Player_2")) handovers++;
 				turn = State(s);
 				Board target = Target(s, "Player_1");
@@ -141,7 +112,7 @@ public class MatchTests : IDisposable
 	[Fact]
 	public void Job7_HotseatPutsThePageBetweenTurnsAndEndsOnTheWinnerPage()
 	{
-		using (Game g = new Game(HostRun.NewData(), 1))
+		using (HostBatch g = new HostBatch(HostRun.NewData(), "--seed 1"))
 		{
 			Board fleet1 = Boards(g.Do(ToPlacement("ButtonLocalMultiplayer", "ButtonHotseat", "click ButtonAuto", "wait 0.5", "screen")))["Player_1"];
 			Board fleet2 = Boards(g.Do("click ButtonStart", "wait 3", "tap 100 300", "wait 2.5", "click ButtonAuto", "wait 0.5", "screen"))["Player_2"];
@@ -175,7 +146,7 @@ public class MatchTests : IDisposable
 	{
 		string data = HostRun.NewData();
 		Dictionary<string, string> saved;
-		using (Game g = new Game(data, 5))
+		using (HostBatch g = new HostBatch(data, "--seed 5"))
 		{
 			Board b = Boards(g.Do(ToPlacement("ButtonSingleplayer", "ButtonEasy", "click ButtonAuto", "wait 0.5", "screen")))["Player_1"];
 			int[] d = Nums(b.ships["ship_Destroyer"]);
@@ -192,7 +163,7 @@ public class MatchTests : IDisposable
 			Assert.Equal("GAMESETUP, turn of Player_1", State(s));
 			Assert.Contains("ButtonStart", s.Substring(s.LastIndexOf("buttons:")));
 		}
-		using (Game g = new Game(data, 6))
+		using (HostBatch g = new HostBatch(data, "--seed 6"))
 		{
 			Assert.Equal(saved, Boards(g.Do(ToPlacement("ButtonSingleplayer", "ButtonEasy", "click ButtonSlot2", "wait 1", "screen")))["Player_1"].ships);
 			Assert.StartsWith("GAMELOOP", State(g.Do("click ButtonStart", "wait 3", "screen")));
@@ -202,7 +173,7 @@ public class MatchTests : IDisposable
 	[Fact]
 	public void Job10_QuitOrBackAsksFirstNoPlaysOnYesGoesToTheStartScene()
 	{
-		using (Game g = new Game(HostRun.NewData(), 1))
+		using (HostBatch g = new HostBatch(HostRun.NewData(), "--seed 1"))
 		{
 			string s = g.Do(ToPlacement("ButtonSingleplayer", "ButtonEasy", "click ButtonAuto", "wait 0.5", "click ButtonStart", "wait 3", "tap 100 300", "wait 2", "click ButtonQuit", "wait 1", "screen"));
 			Assert.Contains("Do you want to exit?", s);
