@@ -103,7 +103,6 @@ namespace DarkTonic.MasterAudio
 	public class PlaylistController : MonoBehaviour
 	{
 		static readonly List<PlaylistController> all = new List<PlaylistController>();
-		public string playlistName;
 		public bool playing;
 
 		public static List<PlaylistController> Instances
@@ -121,7 +120,6 @@ namespace DarkTonic.MasterAudio
 
 		public void ChangePlaylist(string playlist, bool playFirstClip)
 		{
-			playlistName = playlist;
 			playing = playFirstClip;
 			MasterAudio.Record("playlist " + playlist + (MasterAudio.PlaylistMasterVolume <= 0f ? " (muted)" : ""));
 		}

@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction a) { calls.Add(a); }
-		public void RemoveListener(UnityAction a) { calls.Remove(a); }
-		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
 	}
 
@@ -21,8 +19,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T>> calls = new List<UnityAction<T>>();
 		public void AddListener(UnityAction<T> a) { calls.Add(a); }
-		public void RemoveListener(UnityAction<T> a) { calls.Remove(a); }
-		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke(T arg) { foreach (UnityAction<T> a in calls.ToArray()) a(arg); }
 	}
 }
@@ -72,12 +68,9 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		public class SubmitEvent : UnityEvent<string> { }
-		public class OnChangeEvent : UnityEvent<string> { }
 		public Text textComponent;
 		public Graphic placeholder;
-		public int characterLimit;
 		public SubmitEvent onEndEdit = new SubmitEvent();
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		string value = "";
 		public string text
 		{
@@ -86,13 +79,11 @@ namespace UnityEngine.UI
 			{
 				this.value = value ?? "";
 				if (textComponent) textComponent.text = this.value;
-				onValueChanged.Invoke(this.value);
 			}
 		}
 		// What typing a text and closing the keyboard does.
 		public void Type(string s)
 		{
-			if (characterLimit > 0 && s.Length > characterLimit) s = s.Substring(0, characterLimit);
 			text = s;
 			onEndEdit.Invoke(text);
 		}

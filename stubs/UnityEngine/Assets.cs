@@ -64,7 +64,6 @@ namespace UnityEngine
 		public byte[] bytes { get; private set; }
 		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return Texture2D.FromBytes(bytes); } }
-		public bool isDone { get { return true; } }
 
 		// Fetched at once: a file:// path (a relative one from the program folder) or an address that the settings point at.
 		public WWW(string url)

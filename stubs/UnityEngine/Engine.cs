@@ -22,7 +22,7 @@ namespace UnityEngine
 		static string pendingScene;
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-		class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
+		class Invocation { public MonoBehaviour owner; public string method; public float at; }
 
 		public const float FrameTime = 1f / 30f;
 		public static string LoadedScene { get; private set; }
@@ -176,17 +176,9 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
 		{
-			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
-		}
-		internal static void CancelInvokes(MonoBehaviour owner, string method)
-		{
-			invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Any(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
+			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time });
 		}
 
 		// One frame of the player loop.
@@ -201,8 +193,8 @@ namespace UnityEngine
 				if (b && b.started && b.isActiveAndEnabled) Call(b, "Update", null, false);
 			foreach (Invocation i in invokes.Where(i => Time.time >= i.at).ToList())
 			{
-				if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
-				if (i.owner) Call(i.owner, i.method, null, false); else invokes.Remove(i);
+				invokes.Remove(i);
+				if (i.owner) Call(i.owner, i.method, null, false);
 			}
 			foreach (Coroutine c in coroutines.ToList())
 			{

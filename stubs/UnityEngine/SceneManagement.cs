@@ -1,11 +1,9 @@
-// Stand-in for the Unity engine (UnityEngine.SceneManagement): loading a scene by name.
+// Stand-in for the Unity engine (UnityEngine.SceneManagement): the namespace that src/ names in a
+// using; it needs one type to exist.
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene { public string name; }
-
 	public static class SceneManager
 	{
 		public static void LoadScene(string name) { Engine.RequestScene(name); }
-		public static Scene GetActiveScene() { return new Scene { name = Engine.LoadedScene }; }
 	}
 }
