@@ -179,10 +179,6 @@ namespace TNet
 			{
 				case 0: return null;
 				case 1: return r.ReadInt32();
-				case 2: return r.ReadUInt32();
-				case 3: return r.ReadInt64();
-				case 4: return r.ReadSingle();
-				case 5: return r.ReadDouble();
 				case 6: return r.ReadBoolean();
 				case 7: return r.ReadString();
 				case 8: return r.ReadBytes(r.ReadInt32());
@@ -192,8 +188,6 @@ namespace TNet
 					List<string> list = new List<string>();
 					for (int i = r.ReadInt32(); i > 0; --i) list.Add(r.ReadString());
 					return list;
-				case 12: return r.ReadByte();
-				case 13: return r.ReadInt16();
 			}
 			throw new InvalidDataException("TNet: unknown value tag " + tag);
 		}
@@ -205,18 +199,12 @@ namespace TNet
 			{
 				case null: w.Write((byte)0); break;
 				case int v: w.Write((byte)1); w.Write(v); break;
-				case uint v: w.Write((byte)2); w.Write(v); break;
-				case long v: w.Write((byte)3); w.Write(v); break;
-				case float v: w.Write((byte)4); w.Write(v); break;
-				case double v: w.Write((byte)5); w.Write(v); break;
 				case bool v: w.Write((byte)6); w.Write(v); break;
 				case string v: w.Write((byte)7); w.Write(v); break;
 				case byte[] v: w.Write((byte)8); w.Write(v.Length); w.Write(v); break;
 				case Vector3 v: w.Write((byte)9); w.Write(v.x); w.Write(v.y); w.Write(v.z); break;
 				case Quaternion v: w.Write((byte)10); w.Write(v.x); w.Write(v.y); w.Write(v.z); w.Write(v.w); break;
 				case List<string> v: w.Write((byte)11); w.Write(v.Count); foreach (string s in v) w.Write(s ?? ""); break;
-				case byte v: w.Write((byte)12); w.Write(v); break;
-				case short v: w.Write((byte)13); w.Write(v); break;
 				default: throw new NotSupportedException("TNet: cannot send a " + o.GetType().Name);
 			}
 		}

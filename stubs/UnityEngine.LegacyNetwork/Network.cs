@@ -194,8 +194,6 @@ namespace UnityEngine
 			foreach (object a in args)
 			{
 				if (a is int) { w.Write('i'); w.Write((int)a); }
-				else if (a is float) { w.Write('f'); w.Write((float)a); }
-				else if (a is bool) { w.Write('b'); w.Write((bool)a); }
 				else if (a is string) { w.Write('s'); w.Write((string)a); }
 				else if (a is Vector3) { Vector3 v = (Vector3)a; w.Write('v'); w.Write(v.x); w.Write(v.y); w.Write(v.z); }
 				else if (a is Quaternion) { Quaternion q = (Quaternion)a; w.Write('q'); w.Write(q.x); w.Write(q.y); w.Write(q.z); w.Write(q.w); }
@@ -218,8 +216,6 @@ namespace UnityEngine
 			{
 				char tag = r.ReadChar();
 				if (tag == 'i') args[i] = r.ReadInt32();
-				else if (tag == 'f') args[i] = r.ReadSingle();
-				else if (tag == 'b') args[i] = r.ReadBoolean();
 				else if (tag == 's') args[i] = r.ReadString();
 				else if (tag == 'v') args[i] = new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
 				else args[i] = new Quaternion(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
