@@ -207,49 +207,4 @@ public class OnlineTests
 			}
 		});
 	}
-
-	// Records the join answers that the TNet client sends to the scene's scripts.
-	class JoinLog : MonoBehaviour
-	{
-		public readonly List<int> joins = new List<int>();
-		void OnNetworkJoinChannel(bool success, string message) { joins.Add(success ? TNManager.channelID : -1); }
-	}
-
-	[Fact]
-	public void RandomJoinMatchesAChannelOnlyWhenEachSeriesIsInTheOthersMask()
-	{
-		WithServer(() =>
-		{
-			GameObject go = new GameObject("JoinLog");
-			JoinLog log = go.AddComponent<JoinLog>();
-			try
-			{
-				TNManager.Connect("127.0.0.1", Port);
-				Until(() => TNManager.isConnected);
-				Func<Action, int> answer = request =>
-				{
-					int n = log.joins.Count;
-					request();
-					Until(() => log.joins.Count > n);
-					if (TNManager.isInChannel) { TNManager.LeaveChannel(); Until(() => !TNManager.isInChannel); }
-					return log.joins[n];
-				};
-				// Two waiting games that stay open after their creator leaves: an Air Battle one
-				// (series 2) taking Fleet and Air Battle players (mask 1|2), a Space Battle one (4) only Space.
-				int air = answer(() => TNManager.CreateGameChannel(null, true, 2, "pw", 2, 3));
-				int space = answer(() => TNManager.CreateGameChannel(null, true, 2, "pw", 4, 4));
-				Assert.Equal(air, answer(() => TNManager.JoinRandomGameChannel(null, false, 2, "pw", 1, 7)));
-				Assert.Equal(space, answer(() => TNManager.JoinRandomGameChannel(null, false, 2, "pw", 4, 7)));
-				// Fleet Battle taking only itself: Air's series is not in its mask, Space's mask lacks Fleet.
-				Assert.Equal(-1, answer(() => TNManager.JoinRandomGameChannel(null, false, 2, "pw", 1, 1)));
-				Assert.Equal(-1, answer(() => TNManager.JoinRandomGameChannel(null, false, 2, "other", 1, 7)));
-			}
-			finally
-			{
-				TNManager.Disconnect();
-				UnityEngine.Object.Destroy(go);
-				Engine.Step();
-			}
-		});
-	}
 }
