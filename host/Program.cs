@@ -95,7 +95,7 @@ static class Program
 				case "click": Click(line.Substring(6).Trim()); break;
 				case "tap": EasyTouch.RaiseTap(new Vector2(F(w[1]), F(w[2]))); break;
 				case "drag": EasyTouch.RaiseDrag(new Vector2(F(w[1]), F(w[2])), new Vector2(F(w[3]), F(w[4]))); break;
-				case "key": Input.PressKey(w[1] == "escape" ? KeyCode.Escape : (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
+				case "key": if (w[1] != "escape" || !ProgressDialogHelper.Cancel()) Input.PressKey(w[1] == "escape" ? KeyCode.Escape : (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
 				case "type": Type(w[1], line.Substring(line.IndexOf(w[1], 5) + w[1].Length).Trim()); break;
 				case "wait": waitUntil = Time.realtimeSinceStartup + F(w[1]); break;
 				case "screen": Console.Write(Show.Screen()); break;

@@ -154,7 +154,6 @@ static partial class Scenes
 		Resources.Register("Prefabs/WindowStatistics", () =>
 		{
 			GameObject go = Build.Obj("WindowStatistics", null, 0, -200);
-			go.tag = "window";
 			WindowStatistics ws = Build.Add<WindowStatistics>(go);
 			ws.blob.AddComponent<tk2dSprite>();
 			ws.profile = Profile(Build.Obj("Profile", go.transform), true);
@@ -163,7 +162,6 @@ static partial class Scenes
 		Resources.Register("Prefabs/WindowOptions", () =>
 		{
 			GameObject go = Build.Obj("WindowOptions", null);
-			go.tag = "window";
 			WindowOptions wo = Build.Add<WindowOptions>(go);
 			Build.Toggle(wo.checkboxSound, go, "buttonSoundPressed");
 			Build.Toggle(wo.checkboxMusic, go, "buttonMusicPressed");

@@ -18,15 +18,26 @@ public class StartSceneTests
 	[Fact]
 	public void EscapeClosesTheOpenWindowFirstThenGoesBack()
 	{
-		string output = HostRun.Run(HostRun.NewData(), "wait 2", "click ButtonStart", "wait 3", "screen",
+		string output = HostRun.Run(HostRun.NewData(), "wait 2", "click ButtonStart", "wait 3", "click buttonFlag", "wait 1", "screen",
 			"key escape", "wait 1", "screen", "key escape", "wait 3", "screen");
 		string[] screens = output.Split("> screen");
-		Assert.Contains("ButtonSingleplayer", screens[1]);
-		Assert.Contains("Seaman Recruit", screens[1]);
+		Assert.Contains("afghanistan", screens[1]);
 		Assert.Contains("ButtonSingleplayer", screens[2]);
-		Assert.DoesNotContain("Seaman Recruit", screens[2]);
+		Assert.DoesNotContain("afghanistan", screens[2]);
 		Assert.Contains("ButtonStart", screens[3]);
 		Assert.DoesNotContain("ButtonSingleplayer", screens[3]);
+	}
+
+	[Fact]
+	public void BackFromOptionsLandsOnTheMenuItWasOpenedFrom()
+	{
+		string output = HostRun.Run(HostRun.NewData(), "wait 2", "click ButtonStart", "wait 2", "click ButtonSingleplayer", "wait 2",
+			"click ButtonOptions", "wait 2", "click ButtonBack", "wait 2", "screen",
+			"key escape", "wait 2", "key escape", "wait 2", "click ButtonOptions", "wait 2", "key escape", "wait 2", "screen");
+		string[] screens = output.Split("> screen");
+		Assert.Contains("ButtonEasy, ButtonNormal, ButtonHard", screens[1]);
+		Assert.Contains("ButtonStart", screens[2]);
+		Assert.DoesNotContain("checkboxSound", screens[2]);
 	}
 
 	[Fact]

@@ -4,6 +4,7 @@
 // break. GetText looks the key up in the selected language and gives the caller's default text
 // when the table or the key is missing. The OS language is the first two letters of LC_ALL,
 // LC_MESSAGES or LANG (e.g. de_DE.UTF-8), else the current culture's.
+// The selected language starts as the OS language.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +14,7 @@ public static class Lang
 {
 	public enum LanguageCode { Other, AR, DE, EN, ES, FR, HI, IT, JA, KO, PL, PT, RU, SK, TR, UK, ZH }
 
-	public static LanguageCode selectedLanguage = LanguageCode.EN;
+	public static LanguageCode selectedLanguage = GetOSLanguageCode();
 
 	static readonly Dictionary<string, Dictionary<string, string>> tables = new Dictionary<string, Dictionary<string, string>>();
 
