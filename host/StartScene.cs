@@ -70,7 +70,13 @@ static partial class Scenes
 		Build.Wire(fl.buttonInvite, friends, "ButtonSendInvitation");
 		Build.Label("Text", fl.buttonInvite.transform, "");
 		Build.Toggle(fl.toggleOnline, friends, "ToggleOnlineFriends");
-		GameObject share = Build.Obj("SharePopUp", center.transform, 0, 0, -140);
+		SharePopUp(center.transform);
+	}
+
+	// The share pop-up under a scene's AnchorCenter, where SWMoreGamesController.Init finds it.
+	static void SharePopUp(Transform center)
+	{
+		GameObject share = Build.Obj("SharePopUp", center, 0, 0, -140);
 		SWSharePopUpController sp = Build.Add<SWSharePopUpController>(share);
 		Build.Button("ButtonShare", share.transform, share, "ButtonShareCallback");
 		sp.goCloseButton.AddComponent<BoxCollider>();
@@ -97,9 +103,10 @@ static partial class Scenes
 		un.AddComponent<UNetManager>();
 		un.AddComponent<SWNetworkDiscovery>();
 		GameObject mg = Build.Obj("SWMoreGames", null);
-		mg.AddComponent<tk2dCameraAnchor>();
+		// Anchored half a screen from the lower left: at the centre, and a whole screen off when hidden.
+		mg.AddComponent<tk2dCameraAnchor>().AnchorOffsetPixels = new Vector2(480, 320);
 		SWMoreGamesController mgc = mg.AddComponent<SWMoreGamesController>();
-		mgc.tfInterface = Build.Obj("Interface", mg.transform).transform;
+		mgc.tfInterface = Build.Button("Interface", mg.transform, mg, "InterfaceTouched").transform;
 		mgc.baseEntry = Build.Obj("GameEntry", mgc.tfInterface).AddComponent<SWGameEntry>();
 	}
 

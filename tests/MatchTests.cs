@@ -260,7 +260,10 @@ public class MatchTests : IDisposable
 			Assert.Contains(text, screen);
 		Assert.Equal(new[] { 288, 288, 2, 1, 1 }, profile());
 
+		s.IsFirstStart = false;
+		PlayerPrefs.SetInt("SWMGpucnt", 0);
 		Click("buttonPlayAgain");
+		Assert.Equal(1, PlayerPrefs.GetInt("SWMGpucnt"));   // its interstitial counts toward the share pop-up
 		msc = Fight(Ready(msc));
 		Shoot(msc.player_2, Tiles(msc.player_2).First(t => t.ship == null));
 		MyTurn(msc);

@@ -26,7 +26,9 @@ public class ServicesTests
 	public void AdsComeAtTheirMomentsAndEveryThirdInterstitialIsTheSharePopUp()
 	{
 		string data = HostRun.NewData();
-		string first = HostRun.Run(data, "wait 2");
+		string first = HostRun.Run(data, "wait 2", "screen", "click Interface");
+		Assert.Contains("(iconSpaceBattle: iconSpaceBattle)", first);
+		Assert.Contains("getLaunchIntentForPackage(example.moregames.second)", first);
 		Assert.Contains("Appodeal: initialize INTERSTITIAL|BANNER_TOP", first);
 		Assert.Contains("Appodeal: show BANNER_TOP", first);
 		Assert.DoesNotContain("show INTERSTITIAL", first);
@@ -58,6 +60,9 @@ public class ServicesTests
 		Frames(90);
 		tk2dUIItem noAds = GameObject.Find("ButtonNoAds").GetComponent<tk2dUIItem>();
 		Assert.True(noAds.SimulateClick());
+		Assert.False(SWGM.shared.HasAddsRemoved);
+		// An entry written in the clear beside the encrypted ones is not the game's.
+		ES2.Save<string>("noadsenabled", "game.txt?tag=brimbontor", null);
 		Assert.False(SWGM.shared.HasAddsRemoved);
 		Unibiller.TestCompleteNextPurchase = true;
 		Appodeal.Requests.Clear();

@@ -4,7 +4,8 @@
 // "tag<TAB>p<TAB>base64(JSON)" in the clear or "tag<TAB>e<TAB>base64(nonce|tag|AES-GCM(JSON))"
 // when the settings encrypt; the key is PBKDF2-SHA256 of the password and the file's salt, so a
 // wrong password fails the GCM check and Load throws. Tag names stay readable, so Exists needs
-// no password.
+// no password; with settings that encrypt, an entry in the clear fails to decrypt as well: Exists
+// counts it absent and Load throws.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,8 +32,8 @@ public static class ES2
 		string file, tag;
 		Split(path, out file, out tag);
 		if (!File.Exists(file)) return false;
-		string salt;
-		return tag == null || Read(file, out salt).ContainsKey(tag);
+		string salt, entry;
+		return tag == null || Read(file, out salt).TryGetValue(tag, out entry) && !(entry[0] == 'p' && Encrypts(settings));
 	}
 
 	public static void Save<T>(T value, string path, ES2Settings settings) { Write(path, JsonSerializer.Serialize(value), settings); }
@@ -72,7 +73,7 @@ public static class ES2
 		Dictionary<string, string> d = Read(file, out salt);
 		salt = salt ?? Convert.ToBase64String(RandomNumberGenerator.GetBytes(16));
 		byte[] plain = Encoding.UTF8.GetBytes(json);
-		if (settings != null && settings.encrypt)
+		if (Encrypts(settings))
 		{
 			byte[] nonce = RandomNumberGenerator.GetBytes(12), mac = new byte[16], data = new byte[plain.Length];
 			using (AesGcm aes = new AesGcm(Key(settings.encryptionPassword, salt), 16)) aes.Encrypt(nonce, plain, data, mac);
@@ -90,8 +91,9 @@ public static class ES2
 		Split(path, out file, out tag);
 		if (!Read(file, out salt).TryGetValue(tag ?? "", out entry)) throw new IOException("ES2: no tag '" + tag + "' in " + file);
 		byte[] raw = Convert.FromBase64String(entry.Substring(2));
+		if (entry[0] == 'p' && Encrypts(settings)) throw new CryptographicException("ES2: tag '" + tag + "' in " + file + " is not encrypted");
 		if (entry[0] == 'p') return Encoding.UTF8.GetString(raw);
-		if (settings == null || !settings.encrypt) throw new CryptographicException("ES2: tag '" + tag + "' in " + file + " is encrypted");
+		if (!Encrypts(settings)) throw new CryptographicException("ES2: tag '" + tag + "' in " + file + " is encrypted");
 		byte[] data = new byte[raw.Length - 28];
 		try
 		{
@@ -101,6 +103,8 @@ public static class ES2
 		catch (CryptographicException) { throw new CryptographicException("ES2: wrong password for tag '" + tag + "' in " + file); }
 		return Encoding.UTF8.GetString(data);
 	}
+
+	static bool Encrypts(ES2Settings settings) { return settings != null && settings.encrypt; }
 
 	static byte[] Key(string password, string salt)
 	{

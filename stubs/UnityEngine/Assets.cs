@@ -63,11 +63,22 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public byte[] bytes { get; private set; }
 		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
-		public Texture2D texture { get { return Texture2D.FromBytes(bytes); } }
+		// Named after the file of its address, as an imported texture is.
+		public Texture2D texture
+		{
+			get
+			{
+				Texture2D t = Texture2D.FromBytes(bytes);
+				if (t != null) t.name = Path.GetFileNameWithoutExtension(url);
+				return t;
+			}
+		}
+		readonly string url;
 
 		// Fetched at once: a file:// path (a relative one from the program folder) or an address that the settings point at.
 		public WWW(string url)
 		{
+			this.url = url;
 			try
 			{
 				if (url.StartsWith("file://")) bytes = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, url.Substring(7)));
