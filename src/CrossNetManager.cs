@@ -203,7 +203,8 @@ public class CrossNetManager : MonoBehaviour {
 	{
 		SWDebug.Log("Abort Matchmaking!");
 		
-		SWNetworkManager.current.startSceneController.FSM_sendEvent("aborted");
+		if (SWNetworkManager.current.startSceneController != null)
+			SWNetworkManager.current.startSceneController.FSM_sendEvent("aborted");
 		
 
         if (isHost)
@@ -215,7 +216,8 @@ public class CrossNetManager : MonoBehaviour {
 		SWGM.shared.DestroyProgWindow();
 		
 		
-		buttonStartOnlineGame.SetEnable(true, false);
+		if (SWNetworkManager.current.startSceneController != null)
+			buttonStartOnlineGame.SetEnable(true, false);
 	}
 	
 	

@@ -69,12 +69,16 @@ public class LocalNetworkTests
 		using (HostCopy alice = Start(net, "Alice", unet, "ButtonLocalMultiplayer", "ButtonWifi", "ButtonCreateGame"))
 		using (HostCopy bob = Start(net, "Bob", unet, "ButtonLocalMultiplayer", "ButtonWifi", "ButtonConnect"))
 			Play(alice, bob);
-		// Alice finds no match and creates one; Bob finds hers and joins it.
+		// Alice finds no match and creates one; Bob finds hers and joins it. When Bob leaves, her match
+		// goes with him: Carol's quick match finds none and creates her own.
 		using (HostCopy alice = Start(net, "Alice", unet, "ButtonOnlineMultiplayer", "ButtonQuickMatch"))
 		{
 			alice.WaitFor("searching opponent");
 			using (HostCopy bob = Start(net, "Bob", unet, "ButtonOnlineMultiplayer", "ButtonQuickMatch"))
 				Play(alice, bob);
+			Until(() => alice.Output, o => o.Contains("Your opponent disconnected!"));
+			using (HostCopy carol = Start(net, "Carol", unet, "ButtonOnlineMultiplayer", "ButtonQuickMatch"))
+				Assert.Contains("match created: Carol's Game", Until(() => carol.Output, o => o.Contains("match created")));
 		}
 	}
 

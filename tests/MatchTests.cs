@@ -422,9 +422,11 @@ public class MatchTests : IDisposable
 		Assert.False(me.HasValidShipPositions());
 		Assert.Equal(new[] { carrier, boat }, ships.Where(s => s.sprite.color.g < 0.5f));
 		foreach (ShipController s in ships) { Tap(s.transform.position); Assert.True(onBoard()); }
+		EasyTouch.RaiseDrag(boat.transform.position, me.gridController.GetGridTilePosition(me.gridController.displayGrid[0, 0]));
 		EasyTouch.RaiseDrag(boat.transform.position, new Vector2(950, 10));
 		Frames(2);
 		Assert.True(onBoard());
+		Assert.Equal(9, boat.occupiedTiles.Max(v => v.x));   // a long drag goes as far as the board does
 	}
 
 	[Fact]

@@ -24,10 +24,12 @@ public static class EasyTouch
 		Raise(On_SimpleTap, screenPos, picked);
 	}
 
-	// A finger moved from one point to another in steps: a drag of the picked object when the touch
-	// began on one (drag start, drags, drag end), else a swipe; touch start first, touch up last.
-	public static void RaiseDrag(Vector2 from, Vector2 to, int steps = 5)
+	// A finger moved from one point to another in steps of a few pixels, as a finger's frames come:
+	// a drag of the picked object when the touch began on one (drag start, drags, drag end), else a
+	// swipe; touch start first, touch up last.
+	public static void RaiseDrag(Vector2 from, Vector2 to)
 	{
+		int steps = Math.Max(1, (int)Math.Ceiling(Vector2.Distance(from, to) / 4));
 		GameObject picked = Pick(from);
 		Raise(On_TouchStart, from, picked);
 		if (picked != null) Raise(On_DragStart, from, picked);
