@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the player's runtime loop. It keeps the scene's
 // objects, runs the lifecycle (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy),
-// coroutines and Invoke, destroys at the end of the frame, clones objects for Instantiate and
+// coroutines, destroys at the end of the frame, clones objects for Instantiate and
 // loads scenes that the host registers. The host calls Engine.LoadScene once, then Step per frame.
 using System;
 using System.Collections;
@@ -15,14 +15,11 @@ namespace UnityEngine
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
 		static List<Behaviour> deferred;
 		static int buildingAsset;
 		static string pendingScene;
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
-
-		class Invocation { public MonoBehaviour owner; public string method; public float at; }
 
 		public const float FrameTime = 1f / 30f;
 		public static string LoadedScene { get; private set; }
@@ -176,11 +173,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time)
-		{
-			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time });
-		}
-
 		// One frame of the player loop.
 		public static void Step()
 		{
@@ -191,11 +183,6 @@ namespace UnityEngine
 				if (b && b.awoken && !b.started && b.isActiveAndEnabled) { b.started = true; Call(b, "Start", null, false); }
 			foreach (Behaviour b in all)
 				if (b && b.started && b.isActiveAndEnabled) Call(b, "Update", null, false);
-			foreach (Invocation i in invokes.Where(i => Time.time >= i.at).ToList())
-			{
-				invokes.Remove(i);
-				if (i.owner) Call(i.owner, i.method, null, false);
-			}
 			foreach (Coroutine c in coroutines.ToList())
 			{
 				if (!c.done && (!c.owner || !c.owner.go.activeInHierarchy)) c.done = true;
@@ -278,7 +265,6 @@ namespace UnityEngine
 			Action build;
 			if (!scenes.TryGetValue(name, out build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded"); return; }
 			foreach (GameObject go in Live().Where(g => g.transform.parent == null && !g.persistent)) DestroyNow(go);
-			invokes.RemoveAll(i => !i.owner);
 			LoadedScene = name;
 			LoadedSceneIndex = scenes.Keys.ToList().IndexOf(name);
 			deferred = new List<Behaviour>();

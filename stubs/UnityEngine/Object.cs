@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the object model (Object, GameObject, Component,
-// Behaviour, MonoBehaviour) with Unity's null rules, messages, coroutines and Invoke.
+// Behaviour, MonoBehaviour) with Unity's null rules, messages and coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -235,8 +235,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.stack.Contains(routine)); }
 		public void StopCoroutine(string method) { Engine.StopCoroutines(this, c => c.method == method); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-
-		public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time); }
 	}
 
 	public class ScriptableObject : Object
