@@ -196,11 +196,17 @@ public class MenuController : MonoBehaviour
 	/// </summary>
 	private void OnDestroy()
 	{
-		Go.killAllTweensWithTarget(goOptionsButton);
-		Go.killAllTweensWithTarget(goBackKey);
+		if (goOptionsButton != null)
+		{
+			Go.killAllTweensWithTarget(goOptionsButton.transform);
+		}
+		if (goBackKey != null)
+		{
+			Go.killAllTweensWithTarget(goBackKey.transform);
+		}
 		if (goInterfaceGameCircle != null)
 		{
-			Go.killAllTweensWithTarget(goInterfaceGameCircle);
+			Go.killAllTweensWithTarget(goInterfaceGameCircle.transform);
 		}
 		goOptionsButton = null;
 		goBackKey = null;
@@ -663,7 +669,7 @@ public class MenuController : MonoBehaviour
 	private void buttonSetHardDifficulty()
 	{
 		SWGM.shared.aiType = AITYPE.Hard;
-		fsmStartMenu.Fsm.Event("Difficulty Normal");
+		fsmStartMenu.Fsm.Event("Difficulty Hard");
 	}
 
 	private void buttonCreateGame()

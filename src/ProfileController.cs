@@ -226,7 +226,8 @@ public class ProfileController : MonoBehaviour
             }
         }
 
-        float winningProgress = (float)(points - currentSuperiority) / (float)(nextSuperiority - currentSuperiority);
+        // At or above the highest threshold no next level exists, so the bar stays full.
+        float winningProgress = nextSuperiority > currentSuperiority ? (float)(points - currentSuperiority) / (float)(nextSuperiority - currentSuperiority) : 1f;
         pbPoints.Value = winningProgress;
         textValuePoints.text = string.Empty + points;
     }

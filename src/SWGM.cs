@@ -1012,7 +1012,7 @@ public class SWGM
         case Lang.LanguageCode.TR:
             sgCountry = "turkey"; break;
         case Lang.LanguageCode.UK:
-            sgCountry = "united kingdom"; break;
+            sgCountry = "ukraine"; break;
         case Lang.LanguageCode.SK:
             sgCountry = "slovakia"; break;
         default:

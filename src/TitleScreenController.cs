@@ -51,9 +51,14 @@ public class TitleScreenController : MonoBehaviour {
     void OnDestroy() {
         if(titleShip != null) {
             Go.killAllTweensWithTarget(titleShip.transform);
+            Go.killAllTweensWithTarget(titleShip.GetComponent<tk2dSprite>());
         }
         if(titleBlobTop != null) {
             Go.killAllTweensWithTarget(titleBlobTop.transform);
+            Go.killAllTweensWithTarget(titleBlobTop.GetComponent<tk2dSprite>());
+        }
+        if(titleTitle != null) {
+            Go.killAllTweensWithTarget(titleTitle.transform);
         }
         tweenBlobTop = null;
     }
@@ -81,6 +86,8 @@ public class TitleScreenController : MonoBehaviour {
 
         //show top blob
         tk2dSprite sprBlobTop = titleBlobTop.GetComponent<tk2dSprite>();
+        // A fade-out still running from popOut is dropped, so its completion cannot hide this fade-in.
+        Go.killAllTweensWithTarget(sprBlobTop);
         sprBlobTop.color = new Color(1,1,1,0);
         Go.to(sprBlobTop, tweenDuration, new GoTweenConfig().setDelay(delayBlob).setEaseType(GoEaseType.SineOut).colorProp("color", new Color(1,1,1,1)));
         

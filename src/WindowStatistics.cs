@@ -55,6 +55,7 @@ public class WindowStatistics : MonoBehaviour
 	{
 		Go.killAllTweensWithTarget (gameObject.transform);
 		Go.killAllTweensWithTarget (blob.transform);
+		Go.killAllTweensWithTarget (blob.GetComponent<tk2dSprite> ());
 	}
 
 
