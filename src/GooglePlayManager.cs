@@ -102,7 +102,7 @@ public class GooglePlayManager : MonoBehaviour
         // follow the same rule.
         if (PlayGamesPlatform.Instance.IsAuthenticated())
         {
-            PlayGamesPlatform.Instance.ReportScore(score, "YOUR_LEADERBOARD_ID", (success) =>
+            PlayGamesPlatform.Instance.ReportScore(score, SWConstants.GooglePlayService.Leaderboards.highscore, (success) =>
             {
                 SWDebug.Log("Score submitted successful:" + success);
             });

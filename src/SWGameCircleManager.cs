@@ -36,6 +36,10 @@ public class SWGameCircleManager : MonoBehaviour
     {
         // The supplied callback will always be invoked after the service is ready.
         AGSPlayerClient.RequestLocalPlayerCompleted += (AGSRequestPlayerResponse obj) =>  {
+            // A failed request, e.g. sign-in refused, has no player and logs nobody in.
+            if(obj.IsError()) {
+                return;
+            }
             SWDebug.Log("Player request completeted:"+obj.player.alias + " ID:"+obj.player.playerId);
 
             // A profile name the player already has is kept; the alias only fills an empty one.

@@ -40,7 +40,8 @@ public class SWGameEntry : MonoBehaviour {
 		} catch (System.Exception e) {
 			hasException = true;
 		}
-		if (hasException) {
+		// A game that is not installed has no launch intent, so its store page opens instead.
+		if (hasException || objIntent == null) {
 			TrackLink();
 			SWDebug.Log("OPEN URL:"+url);
 			Application.OpenURL (url);

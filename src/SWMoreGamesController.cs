@@ -242,10 +242,12 @@ public class SWMoreGamesController : MonoBehaviour {
 						}
 
 						Texture tex				= null;
+						www.Dispose();
 						www = new WWW (isCached ? fileIconPath : icon);
 						yield return www;
 						tex	= www.texture;
-						if(tex != null) {
+						// A failed download still yields a placeholder texture; it is neither shown nor cached.
+						if(tex != null && string.IsNullOrEmpty(www.error)) {
 							
 							if(!isCached) {
 								SWDebug.Log("Icon Path:"+iconPath);
@@ -325,6 +327,8 @@ public class SWMoreGamesController : MonoBehaviour {
 			}
 		} else {
 			Debug.Log ("Error:" + www.error);
+			www.Dispose();
+			www = null;
 		}
 		isReady = true;
 	}

@@ -131,7 +131,7 @@ public class ServicesTests
 			GooglePlayManager.SubmitHighscore(120);
 			Assert.Equal(new[] { "LOST_NO_ENEMY_SUNK", "FIRST_SHOT_HIT", "BATTLESHIP_FIRST", "CARRIER_FIRST", "CRUISER_FIRST", "DESTROYER_FIRST",
 				"PATROLBOAT_FIRST", "SUBMARINE_FIRST", "TWENTY_MISSES", "WON_NO_SHIP_LOST", "FAIR_PLAYER", "ONLINE_WINS_25" }
-				.Select(a => "Ann achievement GPG_ACHIEVEMENT_ID_" + a + " 100").Append("Ann score YOUR_LEADERBOARD_ID 120"), PlayGamesPlatform.Reports);
+				.Select(a => "Ann achievement GPG_ACHIEVEMENT_ID_" + a + " 100").Append("Ann score GPGS_LEADERBOARD_ID_HIGHSCORE 120"), PlayGamesPlatform.Reports);
 
 			SWProjectSettings.androidVersion = AndroidVersion.Amazon;
 			SWGameCircleManager gc = new GameObject("SWGameCircleManager").AddComponent<SWGameCircleManager>();
@@ -141,6 +141,12 @@ public class ServicesTests
 			gc.SubmitScore(120);
 			Assert.Equal(new[] { "ph", "fsh", "dfb", "flc", "dfc", "dfd", "dfp", "dfs", "20nh", "bos" }.Select(a => "fleetbattle_ach_" + a)
 				.Concat(new[] { "TODO", "TODO" }).Select(a => "Ann achievement " + a + " 100").Append("Ann score fleetbattle_lb_highscore 120"), AGSClient.Reports);
+
+			// A player request that fails (nobody signed in) logs nobody in.
+			AGSClient.Shutdown();
+			SWGM.PrimarySocialId = null;
+			AGSPlayerClient.RequestLocalPlayer(1);
+			Assert.Null(SWGM.PrimarySocialId);
 		}
 		finally
 		{

@@ -20,7 +20,9 @@ public class AGSPlayer
 public class AGSRequestPlayerResponse
 {
     public readonly AGSPlayer player;
-    internal AGSRequestPlayerResponse(AGSPlayer player) { this.player = player; }
+    public readonly string error;
+    internal AGSRequestPlayerResponse(AGSPlayer player, string error = null) { this.player = player; this.error = error; }
+    public bool IsError() { return error != null; }
 }
 
 public static class AGSClient
@@ -70,8 +72,8 @@ public static class AGSPlayerClient
 
     public static void RequestLocalPlayer(int userData)
     {
-        if (AGSClient.localPlayer == null) { Debug.Log("GameCircle: no local player to return"); return; }
-        if (RequestLocalPlayerCompleted != null) RequestLocalPlayerCompleted(new AGSRequestPlayerResponse(AGSClient.localPlayer));
+        if (RequestLocalPlayerCompleted != null)
+            RequestLocalPlayerCompleted(AGSClient.localPlayer != null ? new AGSRequestPlayerResponse(AGSClient.localPlayer) : new AGSRequestPlayerResponse(null, "no local player signed in"));
     }
 }
 

@@ -13,7 +13,7 @@ namespace GooglePlayGames
         static readonly PlayGamesPlatform instance = new PlayGamesPlatform();
         public static PlayGamesPlatform Instance { get { return instance; } }
 
-        /// <summary>Reports in order, e.g. "ann score YOUR_LEADERBOARD_ID 120", "ann achievement ID 100".</summary>
+        /// <summary>Reports in order, e.g. "ann score GPGS_LEADERBOARD_ID_HIGHSCORE 120", "ann achievement ID 100".</summary>
         public static readonly List<string> Reports = new List<string>();
 
         string userId, userName;
