@@ -52,6 +52,11 @@ public class DividerController : MonoBehaviour {
     {
         Go.killAllTweensWithTarget(bgDivider);
         Go.killAllTweensWithTarget(textInfo);
+        Go.killAllTweensWithTarget(textInfo.transform);
+        if (chatButton != null)
+        {
+            Go.killAllTweensWithTarget(chatButton.transform);
+        }
     }
 
 

@@ -217,7 +217,7 @@ public class IfaceEnemyFleetController : MonoBehaviour {
 
       currentHeight = spy > currentHeight ? spy : currentHeight;
 
-      if(x + spx >= width) {
+      if(x + spx >= maxX) {
         x = minX;
         y += currentHeight;
         currentHeight = 0;

@@ -659,7 +659,14 @@ public class MainSceneController : MonoBehaviour
 						   SWGM.shared.gameType == GAMETYPE.GAME_WIFI || 
 						   SWGM.shared.gameType == GAMETYPE.GAME_ONLINE_WITH_FRIENDS)
 						{
-							SWGM.shared.networkManager.tno.Send("RFC_Player1PlacedShips",Target.Others);
+							if(SWNetworkManager.useUNetNetworking)
+							{
+								UNetManager.current.RPC_SendPlayer_1_PlacedShips();
+							}
+							else
+							{
+								SWGM.shared.networkManager.tno.Send("RFC_Player1PlacedShips",Target.Others);
+							}
 						}
 						else
 						{
@@ -677,7 +684,14 @@ public class MainSceneController : MonoBehaviour
 						   SWGM.shared.gameType == GAMETYPE.GAME_WIFI || 
 						   SWGM.shared.gameType == GAMETYPE.GAME_ONLINE_WITH_FRIENDS)
 						{
-							SWGM.shared.networkManager.tno.Send("RFC_Player2PlacedShips",Target.Others);
+							if(SWNetworkManager.useUNetNetworking)
+							{
+								UNetManager.current.RPC_SendPlayer_2_PlacedShips();
+							}
+							else
+							{
+								SWGM.shared.networkManager.tno.Send("RFC_Player2PlacedShips",Target.Others);
+							}
 						}
 						else
 						{

@@ -345,6 +345,8 @@ public class PageController : MonoBehaviour
     {
         yield return new WaitForSeconds(AIWaitTime);
         if (aiWaittimeActiveSet == true) {
+            // As on a tap, so a tap during the out animation cannot start it again.
+            touchEnabled = false;
             TransitionOut();
         }
     }
@@ -398,8 +400,8 @@ public class PageController : MonoBehaviour
             if (SWGM.shared.networkPlayer == NETWORKPLAYER.NONE || (SWGM.shared.msc.curPlayer == SWGM.shared.msc.player_1 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_1) || (SWGM.shared.msc.curPlayer == SWGM.shared.msc.player_2 && SWGM.shared.networkPlayer == NETWORKPLAYER.PLAYER_2))
             {
                 // While the series alert is pending, touches stay off until BigWindowClosed turns
-                // them on after the window closes.
-                if(false == isShowSeriesAlertWindowAfterTransitionOut)
+                // them on after the window closes. With no opponent no window opens.
+                if(false == isShowSeriesAlertWindowAfterTransitionOut || SWGM.OpponentNetworkPlayer == null)
                 {
                     SWGM.shared.msc.EnableGameTouches();
                 }
@@ -591,8 +593,6 @@ public class PageController : MonoBehaviour
 
         // If SWGM.helpAndHints is empty, index 0 is out of range and this throws.
         infoText.text = SWHelper.GetLocalizedString(SWHelper.SafeStringCast(_listHelpAndHints[curHelpIndex]));
-
-        curHelpIndex++;
     }
 
     void StartHelp()

@@ -311,11 +311,12 @@ public class ShipController : MonoBehaviour {
 	}
 	/// <summary>
 	/// Turns the points 90° CCW once per step from the current z to the new z, wrapping past 360.
-	/// Example: 270 to 90 becomes 270 to 450, so two steps. Tiles are not recomputed here.
+	/// Example: 270 to 90 becomes 270 to 450, so two steps. Angles count to the nearest quarter
+	/// turn, so 89.99 is 90 and 359.99 is 0. Tiles are not recomputed here.
 	/// </summary>
 	public void SetShipRotation(Quaternion rotation){
-		float newZ = Mathf.Floor(rotation.eulerAngles.z);
-		float curZ = Mathf.Floor(transform.localRotation.eulerAngles.z);
+		float newZ = Mathf.Round(rotation.eulerAngles.z / 90f) * 90f % 360f;
+		float curZ = Mathf.Round(transform.localRotation.eulerAngles.z / 90f) * 90f % 360f;
 		
 		if(newZ < curZ){
 			newZ += 360;

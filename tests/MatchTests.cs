@@ -430,6 +430,30 @@ public class MatchTests : IDisposable
 	}
 
 	[Fact]
+	public void ThePageBetweenTurnsClosesOnceAndGivesTheTouchesBack()
+	{
+		MainSceneController msc = Placement(AITYPE.Dumb);
+		Click("ButtonAuto");
+		Click("ButtonStart");
+		Until(() => msc.fsmGameLoop.ActiveStateName == "P1 own turn");
+		// A series alert asked for in an earlier network game, with no opponent now: no window, touches on.
+		PageController.isShowSeriesAlertWindowAfterTransitionOut = true;
+		Tap(new Vector3(100, 300));
+		Until(() => msc.fsmGameLoop.ActiveStateName == "P1 waiting for Shot");
+		Frames(5);
+		Assert.True(msc.touchEnabled);
+		Shoot(msc.player_2, Tiles(msc.player_2).First(t => t.ship == null));
+		// The computer's page leaves by itself; a tap while it leaves closes it no second time.
+		PageController page = PageController.current;
+		Until(() => page.labelText.color.a == 1f);
+		Until(() => page.labelText.color.a < 1f);
+		int scrolls = DarkTonic.MasterAudio.MasterAudio.Requests.Count(r => r == "sound ScrollOpen");
+		Tap(new Vector3(100, 300));
+		Frames(120);
+		Assert.Equal(scrolls + 1, DarkTonic.MasterAudio.MasterAudio.Requests.Count(r => r == "sound ScrollOpen"));
+	}
+
+	[Fact]
 	public void ASlotGivesEveryShipBackItsPlaceAndTurnAndAnEmptySlotChangesNothing()
 	{
 		MainSceneController msc = Placement(AITYPE.Dumb);
