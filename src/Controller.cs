@@ -5,9 +5,10 @@ public class Controller : NetworkBehaviour {
 
 	/// <summary>
 	/// Team material index, written on the server and copied to clients, so every copy of this
-	/// player picks the same entry of teams.
+	/// player picks the same entry of teams. A copy that started before the value arrived takes it
+	/// in OnMatChanged.
 	/// </summary>
-	[SyncVar] int mat;
+	[SyncVar(hook = "OnMatChanged")] int mat;
 	public Material[] teams;
 	public GameObject cam_place;
 	public float speed;
@@ -32,6 +33,11 @@ public class Controller : NetworkBehaviour {
 		// Runs on every instance; teams needs at least two entries.
 		gameObject.GetComponent<MeshRenderer>().material = teams [mat];
 
+	}
+
+	void OnMatChanged (int value) {
+		mat = value;
+		gameObject.GetComponent<MeshRenderer>().material = teams [mat];
 	}
 	
 	// Update is called once per frame

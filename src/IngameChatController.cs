@@ -93,6 +93,8 @@ public class IngameChatController : MonoBehaviour
 		if (emojiSprite != null)
 		{
 			emojiSprite.gameObject.SetActive(true);
+			// As for the text: an older fade on this slot cannot hide the new emoji early.
+			Go.killAllTweensWithTarget(emojiSprite);
 			emojiSprite.color = Color.white;
 			var preferredWidth = LayoutUtility.GetPreferredWidth(chatText.rectTransform);
 			SWDebug.Log(("Width:"+preferredWidth)+" origRect:"+chatText.rectTransform.rect.size.x+" textPos:"+chatText.rectTransform.anchoredPosition3D.x);

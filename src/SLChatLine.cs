@@ -311,10 +311,10 @@ public class SLChatLine : MonoBehaviour
 				}
 			}
 
-			// The row count is ceil((i+1)/4). For 7 emojis that is 2 rows, for 8 it is 3, and for
-			// 0 it is 1.
+			// The row count is ceil(i/4). For 7 emojis that is 2 rows, for 8 it is 2, and for 0
+			// it is 0.
 			scrollableArea.ContentLength = 
-				templateEmojiButton.transform.GetComponent<Collider> ().bounds.size.y*1.07f * Mathf.CeilToInt((i+1)/4f);
+				templateEmojiButton.transform.GetComponent<Collider> ().bounds.size.y*1.07f * Mathf.CeilToInt(i/4f);
 		}
 
 		// Reset scroll mode.

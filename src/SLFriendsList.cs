@@ -442,7 +442,8 @@ public class SLFriendsList : MonoBehaviour {
 		curPlayers = players;
 		ArrayList validPlayers = new ArrayList();
 
-		for (int j=0; j<players.Length; j++) {
+		// players is null before the first list arrives and after Reset: only stored friends are drawn.
+		for (int j=0; players!=null && j<players.Length; j++) {
 			if (SWGM.FriendList.HasFriend (players[j])) {
 				validPlayers.Add (players [j]);
 			}
@@ -579,8 +580,8 @@ public class SLFriendsList : MonoBehaviour {
 
 	/// <summary>
 	/// Fills one row from stored friend data and live player data. The flag, won/lost and series
-	/// parts are only switched off here, never back on, so a row updated in place keeps whatever an
-	/// earlier call hid.
+	/// parts are switched on or off on every call, so a row updated in place shows what its new
+	/// data has.
 	/// </summary>
 	private void SetPlayerEntry(Dictionary<string,object> friendData, Player pl, ListEntryPlayer entryPlayer){
 
@@ -604,6 +605,8 @@ public class SLFriendsList : MonoBehaviour {
 			}
 			entryPlayer.textWon.text = SWHelper.GetLocalizedPlaceholderExchangedString ("you won: #value#",new Hashtable{{"#value#",""+won}});
 			entryPlayer.textLost.text = SWHelper.GetLocalizedPlaceholderExchangedString ("you lost: #value#",new Hashtable{{"#value#",""+lost}}); ;
+			entryPlayer.textWon.gameObject.SetActive (true);
+			entryPlayer.textLost.gameObject.SetActive (true);
 			entryPlayer.textNoFriendInfo.gameObject.SetActive (false);
 		} else {
 			entryPlayer.textWon.gameObject.SetActive (false);
@@ -615,6 +618,7 @@ public class SLFriendsList : MonoBehaviour {
 		// hidden.
 		string country = pl.dataNode.GetChild<string> ("country");
 		if(country!=null){
+			entryPlayer.countryFlag.gameObject.SetActive (true);
 			entryPlayer.countryFlag.SetSprite (country);
 		} else {
 			entryPlayer.countryFlag.gameObject.SetActive (false);
@@ -672,9 +676,7 @@ public class SLFriendsList : MonoBehaviour {
 			gotOnlineInfo=true; //was offline inGame or not online
 		}
 
-		if(gotOnlineInfo){
-			entryPlayer.spriteSeries.gameObject.SetActive(false);
-		}
+		entryPlayer.spriteSeries.gameObject.SetActive(!gotOnlineInfo);
 	}
 
 
@@ -737,7 +739,7 @@ public class SLFriendsList : MonoBehaviour {
 
 	private void UpdateCurrentPlayerList(TNet.Player thisPlayer){
 		// Only replaces an existing entry; a player not in the cached array is not added.
-		for (int i=0; i<curPlayers.Length; i++) {
+		for (int i=0; curPlayers!=null && i<curPlayers.Length; i++) {
 			if (SWGM.FriendList.IsSamePlayer (thisPlayer, curPlayers [i])) {
 				curPlayers [i] = thisPlayer;
 				break;

@@ -82,6 +82,9 @@ public class SLSearchFriends : MonoBehaviour
     public void OnSearchFriend(string friendName)
     {
         CleanList();
+        // The selected row goes with the list, and so does the Add button.
+        selectedListElement = null;
+        buttonAdd.gameObject.SetActive(false);
 
         // Names are lowercased as well, so the filter is a case-insensitive substring match. An
         // empty mask lets every remaining player through.

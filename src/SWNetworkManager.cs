@@ -56,13 +56,19 @@ public class SWNetworkManager : TNBehaviour {
 	{
 		SWDebug.Log ("Enable SWNetworkManager");
 		// onChange is a static hook. It is set while enabled and cleared on disable so a disabled
-		// instance receives no list updates.
-		TNLobbyClient.onChange = TNet_OnListChange;
+		// instance receives no list updates. A copy that Awake destroys leaves the survivor's hook.
+		if (TNLobbyClient.onChange == null)
+		{
+			TNLobbyClient.onChange = TNet_OnListChange;
+		}
 	}
 
 	void OnDisable()
 	{
-		TNLobbyClient.onChange = null;
+		if (TNLobbyClient.onChange == (System.Action)TNet_OnListChange)
+		{
+			TNLobbyClient.onChange = null;
+		}
 	}
 
     void OnApplicationFocus(bool focusStatus)
@@ -362,7 +368,7 @@ public class SWNetworkManager : TNBehaviour {
         }
         else
         {
-            if (mainSceneController.IsOpponentDisconnectedAndAITakesControl)
+            if (mainSceneController != null && mainSceneController.IsOpponentDisconnectedAndAITakesControl)
             {
                 // Opponent disconnect while the AI has control: opponentQuitGame is recorded
                 // before the controller is told.
@@ -910,7 +916,7 @@ public class SWNetworkManager : TNBehaviour {
         }
         else
         {
-            if (mainSceneController.IsOpponentDisconnectedAndAITakesControl)
+            if (mainSceneController != null && mainSceneController.IsOpponentDisconnectedAndAITakesControl)
             {
                 skipMessageBecauseAIisControllingNow = true;
             }

@@ -274,7 +274,9 @@ public class UNetManager : NetworkManager
 		public override void OnServerConnect (NetworkConnection conn)
 		{
 				base.OnServerConnect (conn);
-				if (!isCrossNetConnection && isClient && SWNetworkDiscovery.Instance.running) {
+				// This runs on the server: the opponent's connection (not the host's own local one)
+				// ends the broadcast.
+				if (!isCrossNetConnection && conn.connectionId >= 0 && SWNetworkDiscovery.Instance.running) {
 						SWNetworkDiscovery.Instance.StopBroadcast ();	
 				}
 				SWDebug.Log ("On Server connect:" + conn.connectionId);

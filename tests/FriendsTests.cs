@@ -58,6 +58,9 @@ public class FriendsTests
 				// Alice finds Bob by part of his name and adds him: he is listed online, Carol offline.
 				a.Send("click ButtonFindFriends", "wait 1", "type inputField JON");
 				a.WaitFor(@"\n  Bob Jones\n");
+				// A new search drops the selected row, and its Add button with it.
+				a.Send("click entry_0", "wait 3", "type inputField JON");
+				Assert.DoesNotContain("buttonAdd", a.WaitFor(@"\n  Bob Jones\n"));
 				a.Send("click entry_0", "wait 0.5", "click buttonAdd");
 				a.WaitFor("Bob Jones you won: 0 you lost: 0 Online");
 				a.Send("click toggleOnline");
@@ -70,6 +73,10 @@ public class FriendsTests
 				a.WaitFor("(?s)Bob Jones you won: 0 you lost: 0 offline.*toggleOnline\\[ \\]");
 				b.Send("wait 1", "click ButtonPlayWithFriends");
 				b.WaitFor("logged in as");
+				// Bob comes back at once, before his list may be asked for again (3 s): the only-online
+				// toggle and Alice's invitation below still draw.
+				b.Send("click ButtonBack", "wait 1", "click ButtonPlayWithFriends", "wait 1", "click toggleOnline", "wait 0.5", "click toggleOnline");
+				b.WaitFor("Your friendlist is empty!");
 				a.Send("wait 3", "click buttonRefresh");
 				a.WaitFor("Bob Jones you won: 0 you lost: 0 Online");
 				// An invitation sent, cancelled, sent again and accepted: the match starts.

@@ -52,9 +52,15 @@ public class LocalNetworkTests
 		using (HostCopy alice = Start(net, "Alice", "", "ButtonLocalMultiplayer", "ButtonWifi", "ButtonCreateGame"))
 		{
 			alice.WaitFor("ButtonCreateGame");   // after the click: the server runs
-			using (HostCopy bob = Start(net, "Bob", "", "ButtonLocalMultiplayer", "ButtonWifi", "ButtonConnect"))
+			using (HostCopy bob = Start(net, "Bob", "", "ButtonSingleplayer", "ButtonEasy"))
 			{
-				Assert.Contains("Alice's Fleet Battle Game", bob.WaitFor(@"buttons:.*, 0\b"));
+				// Bob has been in a game first: the start scene, loaded again, still hears of servers at
+				// once (the window's own fallback draws after 5 s).
+				bob.Send("wait 3", "key escape", "wait 1", "click YES", "wait 4", "click ButtonStart", "wait 2",
+					"click ButtonLocalMultiplayer", "wait 1.5", "click ButtonWifi", "wait 1.5");
+				bob.WaitFor("ButtonConnect");
+				bob.Send("click ButtonConnect");
+				Assert.Contains("Alice's Fleet Battle Game", bob.WaitFor(@"buttons:.*, 0\b", 3));
 				bob.Send("click 0");
 				Play(alice, bob);
 			}

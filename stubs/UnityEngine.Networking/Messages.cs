@@ -85,7 +85,7 @@ namespace UnityEngine.Networking
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SyncVarAttribute : Attribute { }
+	public sealed class SyncVarAttribute : Attribute { public string hook; }
 
 	public class NetworkBehaviour : MonoBehaviour
 	{
