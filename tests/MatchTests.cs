@@ -447,10 +447,10 @@ public class MatchTests : IDisposable
 		PageController page = PageController.current;
 		Until(() => page.labelText.color.a == 1f);
 		Until(() => page.labelText.color.a < 1f);
-		int scrolls = DarkTonic.MasterAudio.MasterAudio.Requests.Count(r => r == "sound ScrollOpen");
+		int scrolls = DarkTonic.MasterAudio.MasterAudio.Requests.Count(r => r.StartsWith("sound ScrollOpen"));
 		Tap(new Vector3(100, 300));
 		Frames(120);
-		Assert.Equal(scrolls + 1, DarkTonic.MasterAudio.MasterAudio.Requests.Count(r => r == "sound ScrollOpen"));
+		Assert.Equal(scrolls + 1, DarkTonic.MasterAudio.MasterAudio.Requests.Count(r => r.StartsWith("sound ScrollOpen")));
 	}
 
 	[Fact]
