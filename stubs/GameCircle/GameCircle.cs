@@ -20,7 +20,7 @@ public class AGSPlayer
 public class AGSRequestPlayerResponse
 {
     public readonly AGSPlayer player;
-    public readonly string error;
+    readonly string error;
     internal AGSRequestPlayerResponse(AGSPlayer player, string error = null) { this.player = player; this.error = error; }
     public bool IsError() { return error != null; }
 }
