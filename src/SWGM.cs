@@ -79,9 +79,9 @@ public class SWGM
     /// </summary>
     public static string GetRawChatLine(int category, int index, PlayerGameSeries series = PlayerGameSeries.FleetBattle)
     {
-        string[] strArray = GetRawChatLines(category, series);
+        string[] lines = GetRawChatLines(category, series);
 
-        return strArray[index];
+        return lines[index];
     }
     /// <summary>
     /// Category 0 selects the greetings, 1 the battle lines, and any other value the anger lines.
@@ -91,20 +91,20 @@ public class SWGM
     /// </summary>
     public static string[] GetRawChatLines(int category, PlayerGameSeries series = PlayerGameSeries.FleetBattle)
     {
-        string[] strArray = null;
+        string[] lines = null;
         if (series == PlayerGameSeries.FleetBattle)
         {
-            strArray = (category == 0 ? SWGM.chatLinesCat1 : (category == 1 ? SWGM.chatLinesCat2 : SWGM.chatLinesCat3));
+            lines = (category == 0 ? SWGM.chatLinesCat1 : (category == 1 ? SWGM.chatLinesCat2 : SWGM.chatLinesCat3));
         }
         else if (series == PlayerGameSeries.AirBattle)
         {
-            strArray = (category == 0 ? SWGM.chatLinesCat1 : (category == 1 ? SWGM.chatLinesCat2ab : SWGM.chatLinesCat3ab));
+            lines = (category == 0 ? SWGM.chatLinesCat1 : (category == 1 ? SWGM.chatLinesCat2ab : SWGM.chatLinesCat3ab));
         }
         else if (series == PlayerGameSeries.SpaceBattle)
         {
-            strArray = (category == 0 ? SWGM.chatLinesCat1 : (category == 1 ? SWGM.chatLinesCat2sb : SWGM.chatLinesCat3sb));
+            lines = (category == 0 ? SWGM.chatLinesCat1 : (category == 1 ? SWGM.chatLinesCat2sb : SWGM.chatLinesCat3sb));
         }
-        return strArray;
+        return lines;
     }
 
     public static string[] emojis = {"People_000", "People_001", "People_003", "People_004", "People_005", "People_006", "People_011", "People_012", "People_013", "People_014",
@@ -574,11 +574,11 @@ public class SWGM
         }
     }
 
-    private Dictionary<string, bool> _Achievments;
+    private Dictionary<string, bool> _Achievements;
 
     public bool AlreadyHasAchievement(string achievementId)
     {
-        return this.Achievments.ContainsKey(achievementId);
+        return this.Achievements.ContainsKey(achievementId);
     }
 
     /// <summary>
@@ -587,11 +587,11 @@ public class SWGM
     /// </summary>
     public void AddAchievement(string achievementId)
     {
-        if (!this.Achievments.ContainsKey(achievementId))
+        if (!this.Achievements.ContainsKey(achievementId))
         {
-            this.Achievments.Add(achievementId, true);
+            this.Achievements.Add(achievementId, true);
 
-            ES2.Save<string, bool>(_Achievments, saveFile + "?tag=achievements", sgSettings);
+            ES2.Save<string, bool>(_Achievements, saveFile + "?tag=achievements", sgSettings);
         }
     }
 
@@ -681,26 +681,26 @@ public class SWGM
     /// The dictionary is loaded on first use from the achievements tag, or started empty when that
     /// tag is absent.
     /// </summary>
-    private Dictionary<string, bool> Achievments
+    private Dictionary<string, bool> Achievements
     {
         get
         {
-            if (_Achievments == null)
+            if (_Achievements == null)
             {
                 if (ES2.Exists(saveFile + "?tag=achievements", sgSettings))
                 {
-                    _Achievments = ES2.LoadDictionary<string, bool>(saveFile + "?tag=achievements", sgSettings);
-                    if (_Achievments == null)
+                    _Achievements = ES2.LoadDictionary<string, bool>(saveFile + "?tag=achievements", sgSettings);
+                    if (_Achievements == null)
                     {
                         Debug.LogError("_Achievments == null!");
                     }
                 }
                 else
                 {
-                    _Achievments = new Dictionary<string, bool>();  
+                    _Achievements = new Dictionary<string, bool>();  
                 }
             }
-            return _Achievments;
+            return _Achievements;
         }
     }
     
@@ -733,32 +733,32 @@ public class SWGM
         htRank.Add(21, "Admiral");
         htRank.Add(22, "Fleet Admiral");
         
-        // Each threshold is base_a times a multiplier. The step between multipliers grows by 2 up
+        // Each threshold is basePoints times a multiplier. The step between multipliers grows by 2 up
         // to level 12 (1, 3, 7, 13 … 111) and by 5 after that (136, 166, 201 … 586). So level 2 is
         // 180, level 3 is 540, and level 22 is 586 * 180 = 105480. Level 1 has no entry.
-        int base_a = 180; 
+        int basePoints = 180; 
         htWinsForLevel = new Hashtable();
-        htWinsForLevel.Add(2, 1*base_a);
-        htWinsForLevel.Add(3, 3*base_a);
-        htWinsForLevel.Add(4, 7*base_a);
-        htWinsForLevel.Add(5, 13*base_a);
-        htWinsForLevel.Add(6, 21*base_a);
-        htWinsForLevel.Add(7, 31*base_a);
-        htWinsForLevel.Add(8, 43*base_a);
-        htWinsForLevel.Add(9, 57*base_a);
-        htWinsForLevel.Add(10, 73*base_a);
-        htWinsForLevel.Add(11, 91*base_a);
-        htWinsForLevel.Add(12, 111*base_a);
-        htWinsForLevel.Add(13, 136*base_a);
-        htWinsForLevel.Add(14, 166*base_a);
-        htWinsForLevel.Add(15, 201*base_a);
-        htWinsForLevel.Add(16, 241*base_a);
-        htWinsForLevel.Add(17, 286*base_a);
-        htWinsForLevel.Add(18, 336*base_a);
-        htWinsForLevel.Add(19, 391*base_a);
-        htWinsForLevel.Add(20, 451*base_a);
-        htWinsForLevel.Add(21, 516*base_a);
-        htWinsForLevel.Add(22, 586*base_a);
+        htWinsForLevel.Add(2, 1*basePoints);
+        htWinsForLevel.Add(3, 3*basePoints);
+        htWinsForLevel.Add(4, 7*basePoints);
+        htWinsForLevel.Add(5, 13*basePoints);
+        htWinsForLevel.Add(6, 21*basePoints);
+        htWinsForLevel.Add(7, 31*basePoints);
+        htWinsForLevel.Add(8, 43*basePoints);
+        htWinsForLevel.Add(9, 57*basePoints);
+        htWinsForLevel.Add(10, 73*basePoints);
+        htWinsForLevel.Add(11, 91*basePoints);
+        htWinsForLevel.Add(12, 111*basePoints);
+        htWinsForLevel.Add(13, 136*basePoints);
+        htWinsForLevel.Add(14, 166*basePoints);
+        htWinsForLevel.Add(15, 201*basePoints);
+        htWinsForLevel.Add(16, 241*basePoints);
+        htWinsForLevel.Add(17, 286*basePoints);
+        htWinsForLevel.Add(18, 336*basePoints);
+        htWinsForLevel.Add(19, 391*basePoints);
+        htWinsForLevel.Add(20, 451*basePoints);
+        htWinsForLevel.Add(21, 516*basePoints);
+        htWinsForLevel.Add(22, 586*basePoints);
     }
 
     // Do not change the sequence of the following strings!!!
@@ -1743,8 +1743,8 @@ public class SWGM
                     {
                         if (singleFriend.ContainsKey("aliases"))
                         {
-                            List<object> friAli = (List<object>)singleFriend["aliases"];
-                            foreach (string singleFriendAlias in friAli)
+                            List<object> friendAliases = (List<object>)singleFriend["aliases"];
+                            foreach (string singleFriendAlias in friendAliases)
                             {
                                 if (singleFriendAlias.Equals(alias))
                                 {
