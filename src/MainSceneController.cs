@@ -556,7 +556,7 @@ public class MainSceneController : MonoBehaviour
 		{
 			HandleShowChatButton();
 			
-			if(SWGM.shared.isSimultanousShipPlacing)
+			if(SWGM.shared.isSimultaneousShipPlacing)
 			{
 				if(SWGM.shared.networkPlayer != NETWORKPLAYER.NONE)
 				{
@@ -718,7 +718,7 @@ public class MainSceneController : MonoBehaviour
 		
 		// In simultaneous mode the first notice only shows a warning, and the second one ends
 		// placement.
-		if(SWGM.shared.isSimultanousShipPlacing)
+		if(SWGM.shared.isSimultaneousShipPlacing)
 		{
 			if(networkManager.onePlayerAlreadyPlacedShips)
 			{
@@ -747,7 +747,7 @@ public class MainSceneController : MonoBehaviour
 	{
 		SWDebug.Log("RPC--- player 2 finished ship placement");
 		
-		if(SWGM.shared.isSimultanousShipPlacing)
+		if(SWGM.shared.isSimultaneousShipPlacing)
 		{
 			if(networkManager.onePlayerAlreadyPlacedShips)
 			{
@@ -1868,7 +1868,7 @@ public class MainSceneController : MonoBehaviour
 	
 	public void NETWORK_CheckIsSimultanousShipPlacing()
 	{
-		if(SWGM.shared.isSimultanousShipPlacing)
+		if(SWGM.shared.isSimultaneousShipPlacing)
 		{
 			fsmGameSetup.Fsm.Event("is_simultanous_placing");
 		}

@@ -20,7 +20,7 @@ public class SWGM
     public bool optionsDontShowAirBattleAlert = false;
     public bool optionsDontShowSpaceBattleAlert = false;
 
-    public bool isSimultanousShipPlacing = true;
+    public bool isSimultaneousShipPlacing = true;
 
     public WindowProgScript progWindow;
 
