@@ -69,7 +69,7 @@ public class AdManager : MonoBehaviour, IBannerAdListener, IInterstitialAdListen
             if (!SWGM.shared.HasAddsRemoved)
             {
                 Appodeal.initialize(SWProjectSettings.appodealAppKey, Appodeal.INTERSTITIAL | Appodeal.BANNER_TOP);
-                if (SWProjectSettings.appodealTestmodeEnabled)
+                if (SWProjectSettings.appodealTestModeEnabled)
                 {
                     Appodeal.setTesting(true);
                 }

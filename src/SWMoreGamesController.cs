@@ -201,7 +201,7 @@ public class SWMoreGamesController : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		if (string.IsNullOrEmpty (SWProjectSettings.swgm_dataUrl)) {
+		if (string.IsNullOrEmpty (SWProjectSettings.swmg_dataUrl)) {
 			Debug.LogError ("SWGM Data URL is missing!");
 			return;
 		}
@@ -210,7 +210,7 @@ public class SWMoreGamesController : MonoBehaviour {
 
 	IEnumerator GetServerData()
 	{
-		www = new WWW(SWProjectSettings.swgm_dataUrl);
+		www = new WWW(SWProjectSettings.swmg_dataUrl);
 		
 		yield return www;
 		

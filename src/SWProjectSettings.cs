@@ -123,7 +123,7 @@ public class SWProjectSettings : ScriptableObject
 	[SerializeField] private string _swmg_dataUrl_amazon;
 	[SerializeField] private string _swmg_dataUrl_winphone;
 	[SerializeField] private string _swmg_dataUrl_webgl;
-	public static string swgm_dataUrl
+	public static string swmg_dataUrl
 	{
 		// Only GooglePlay selects the Google URL. Every other androidVersion, not just Amazon,
 		// selects the Amazon URL. The apple, winphone and webgl URLs are not reached through this
@@ -176,7 +176,7 @@ public class SWProjectSettings : ScriptableObject
 	}
 	public static string flurryApiKey
 	{
-		// Same split as swgm_dataUrl: any value other than GooglePlay yields the Amazon key. This
+		// Same split as swmg_dataUrl: any value other than GooglePlay yields the Amazon key. This
 		// property is read-only.
 		get { return androidVersion == AndroidVersion.GooglePlay ? flurryApiKey_AndroidGooglePlay : flurryApiKey_AndroidAmazon; }
 	}
@@ -218,7 +218,7 @@ public class SWProjectSettings : ScriptableObject
 		set { Instance._wp8VServ_BannerId = value; }
 	}
 	[SerializeField] private string _wp8VServ_InterstitialId;
-	public static string vServInterstititalId 
+	public static string vServInterstitialId 
 	{
 		get { return Instance._wp8VServ_InterstitialId;}
 		set { Instance._wp8VServ_InterstitialId = value;}
@@ -460,11 +460,7 @@ public class SWProjectSettings : ScriptableObject
 	}
 	//APPODEAL APPKEYS Settings----------------------------------
 	[SerializeField] private bool _appodealTestModeEnabled = false;
-	/// <summary>
-	/// The property is spelled appodealTestmodeEnabled, while the field behind it is
-	/// _appodealTestModeEnabled.
-	/// </summary>
-	public static bool appodealTestmodeEnabled
+	public static bool appodealTestModeEnabled
 	{
 		get { return Instance._appodealTestModeEnabled; }
 		set { Instance._appodealTestModeEnabled = value; DirtyEditor();  }
