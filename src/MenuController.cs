@@ -54,9 +54,9 @@ public class MenuController : MonoBehaviour
 
 	private void Awake()
 	{
-		tk2dCamera component = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<tk2dCamera>();
+		tk2dCamera cam = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<tk2dCamera>();
 		// Out position is 1.5 scaled screen widths to the right, keeping y and z.
-		offsetOut = new Vector3(component.ScaledResolution.x * 1.5f, base.transform.localPosition.y, base.transform.localPosition.z);
+		offsetOut = new Vector3(cam.ScaledResolution.x * 1.5f, base.transform.localPosition.y, base.transform.localPosition.z);
 		offsetIn = new Vector3(0f, base.transform.localPosition.y, base.transform.localPosition.z);
 		if (goBackKey == null)
 		{
@@ -65,7 +65,7 @@ public class MenuController : MonoBehaviour
 			{
 				// Puts the back button 10 units inside the left edge: -width/2 + half collider
 				// width + 10. For example, width 1024 and extent 40 give -512 + 40 + 10 = -462.
-				float x = (0f - component.ScreenExtents.size.x) * 0.5f + goBackKey.GetComponent<Collider>().bounds.extents.x + 10f;
+				float x = (0f - cam.ScreenExtents.size.x) * 0.5f + goBackKey.GetComponent<Collider>().bounds.extents.x + 10f;
 				offsetInLeftBottomButton = new Vector3(x, goBackKey.GetComponent<Collider>().bounds.extents.y + 10f, goBackKey.transform.localPosition.z);
 				// Hidden position is 128 units down and left of where the button sits in the
 				// scene.
@@ -78,8 +78,8 @@ public class MenuController : MonoBehaviour
 			goOptionsButton = GameObject.Find("ButtonOptions");
 			// Precondition: the scene contains ButtonOptions with a Collider; this path has no
 			// null check. Mirrors the back button at the right edge.
-			float x2 = component.ScreenExtents.size.x * 0.5f - goOptionsButton.GetComponent<Collider>().bounds.extents.x - 10f;
-			offsetInRightBottomButton = new Vector3(x2, goOptionsButton.GetComponent<Collider>().bounds.extents.y + 10f, goOptionsButton.transform.localPosition.z);
+			float x = cam.ScreenExtents.size.x * 0.5f - goOptionsButton.GetComponent<Collider>().bounds.extents.x - 10f;
+			offsetInRightBottomButton = new Vector3(x, goOptionsButton.GetComponent<Collider>().bounds.extents.y + 10f, goOptionsButton.transform.localPosition.z);
 			SWDebug.Log("Options offset pos:" + offsetInRightBottomButton);
 			offsetOutRightBottomButton = new Vector3(goOptionsButton.transform.localPosition.x + 128f, goOptionsButton.transform.localPosition.y - 128f, goOptionsButton.transform.localPosition.z);
 			goOptionsButton.transform.localPosition = offsetOutRightBottomButton;
@@ -112,24 +112,24 @@ public class MenuController : MonoBehaviour
 
 	private void OrganizeMiddleBottomButtons()
 	{
-		GameObject gameObject = goInterfaceGameCircle.transform.FindChild("ButtonLeaderboard").gameObject;
-		GameObject gameObject2 = goInterfaceGameCircle.transform.FindChild("ButtonAchievements").gameObject;
-		GameObject gameObject3 = goInterfaceGameCircle.transform.FindChild("ButtonNoAds").gameObject;
+		GameObject buttonLeaderboard = goInterfaceGameCircle.transform.FindChild("ButtonLeaderboard").gameObject;
+		GameObject buttonAchievements = goInterfaceGameCircle.transform.FindChild("ButtonAchievements").gameObject;
+		GameObject buttonNoAds = goInterfaceGameCircle.transform.FindChild("ButtonNoAds").gameObject;
 		// The span between the corner buttons is split into (buttons + 1) gaps, and leaderboard
-		// and achievements sit at ±num4. For a span of 800: three buttons give 800/4 = 200. With
+		// and achievements sit at ±offsetX. For a span of 800: three buttons give 800/4 = 200. With
 		// ads removed, two buttons give 800/3 × 0.5 ≈ 133.
-		float num = offsetInRightBottomButton.x - offsetInLeftBottomButton.x;
-		float num2 = 3f;
-		float num3 = 1f;
+		float span = offsetInRightBottomButton.x - offsetInLeftBottomButton.x;
+		float buttonCount = 3f;
+		float spacingScale = 1f;
 		if (SWGM.shared.HasAddsRemoved)
 		{
-			num2 = 2f;
-			gameObject3.SetActive(value: false);
-			num3 = 0.5f;
+			buttonCount = 2f;
+			buttonNoAds.SetActive(value: false);
+			spacingScale = 0.5f;
 		}
-		float num4 = num / (num2 + 1f) * num3;
-		gameObject.transform.localPosition = new Vector3(0f - num4, gameObject.transform.localPosition.y, gameObject.transform.localPosition.z);
-		gameObject2.transform.localPosition = new Vector3(num4, gameObject2.transform.localPosition.y, gameObject2.transform.localPosition.z);
+		float offsetX = span / (buttonCount + 1f) * spacingScale;
+		buttonLeaderboard.transform.localPosition = new Vector3(0f - offsetX, buttonLeaderboard.transform.localPosition.y, buttonLeaderboard.transform.localPosition.z);
+		buttonAchievements.transform.localPosition = new Vector3(offsetX, buttonAchievements.transform.localPosition.y, buttonAchievements.transform.localPosition.z);
 	}
 
 	private void Start()
@@ -173,12 +173,12 @@ public class MenuController : MonoBehaviour
 			{
 				// Back first closes any object tagged "window". It navigates back only when none
 				// were open.
-				GameObject[] array = GameObject.FindGameObjectsWithTag("window");
-				foreach (GameObject gameObject in array)
+				GameObject[] windows = GameObject.FindGameObjectsWithTag("window");
+				foreach (GameObject window in windows)
 				{
-					Object.DestroyObject(gameObject);
+					Object.DestroyObject(window);
 				}
-				if (array == null || array.Length == 0)
+				if (windows == null || windows.Length == 0)
 				{
 					buttonGoBack();
 				}
@@ -220,8 +220,8 @@ public class MenuController : MonoBehaviour
 	/// </summary>
 	public void popIn()
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool otherWasCurrent = false;
+		bool alreadyCurrent = false;
 		base.gameObject.transform.localPosition = offsetIn;
 		if (SWGM.shared.curMenuController != null)
 		{
@@ -232,18 +232,18 @@ public class MenuController : MonoBehaviour
 			}
 			if (SWGM.shared.curMenuController == this)
 			{
-				flag2 = true;
+				alreadyCurrent = true;
 			}
 			else
 			{
-				flag = true;
+				otherWasCurrent = true;
 				SWGM.shared.curMenuController.popOut();
 			}
 		}
 		SWGM.shared.curMenuController = this;
-		if (!flag2)
+		if (!alreadyCurrent)
 		{
-			if (flag)
+			if (otherWasCurrent)
 			{
 				StartCoroutine("delayedShow");
 			}
@@ -272,10 +272,10 @@ public class MenuController : MonoBehaviour
 	/// </summary>
 	private void HideButtons(float duration)
 	{
-		BSUITweenButton[] componentsInChildren = GetComponentsInChildren<BSUITweenButton>();
-		foreach (BSUITweenButton bSUITweenButton in componentsInChildren)
+		BSUITweenButton[] buttons = GetComponentsInChildren<BSUITweenButton>();
+		foreach (BSUITweenButton button in buttons)
 		{
-			bSUITweenButton.hideButton(duration);
+			button.hideButton(duration);
 		}
 		if (goOptionsButton != null)
 		{
@@ -360,10 +360,10 @@ public class MenuController : MonoBehaviour
 
 	private void ShowButtons(float duration)
 	{
-		BSUITweenButton[] componentsInChildren = GetComponentsInChildren<BSUITweenButton>();
-		foreach (BSUITweenButton bSUITweenButton in componentsInChildren)
+		BSUITweenButton[] buttons = GetComponentsInChildren<BSUITweenButton>();
+		foreach (BSUITweenButton button in buttons)
 		{
-			bSUITweenButton.showButton(duration);
+			button.showButton(duration);
 		}
 		if (goOptionsButton != null)
 		{
@@ -409,10 +409,10 @@ public class MenuController : MonoBehaviour
 		// it.
 		if (windowStatistics == null)
 		{
-			GameObject obj = (GameObject)Object.Instantiate(Resources.Load("Prefabs/WindowStatistics"));
-			windowStatistics = obj.GetComponent<WindowStatistics>();
-			GameObject gameObject = GameObject.Find("AnchorTop");
-			obj.transform.parent = gameObject.transform;
+			GameObject window = (GameObject)Object.Instantiate(Resources.Load("Prefabs/WindowStatistics"));
+			windowStatistics = window.GetComponent<WindowStatistics>();
+			GameObject anchorTop = GameObject.Find("AnchorTop");
+			window.transform.parent = anchorTop.transform;
 		}
 	}
 
@@ -421,10 +421,10 @@ public class MenuController : MonoBehaviour
 		if (windowOptions == null)
 		{
 			DismissProfileWindow();
-			GameObject obj = (GameObject)Object.Instantiate(Resources.Load("Prefabs/WindowOptions"));
-			windowOptions = obj.GetComponent<WindowOptions>();
-			GameObject gameObject = GameObject.Find("AnchorCenter");
-			obj.transform.parent = gameObject.transform;
+			GameObject window = (GameObject)Object.Instantiate(Resources.Load("Prefabs/WindowOptions"));
+			windowOptions = window.GetComponent<WindowOptions>();
+			GameObject anchorCenter = GameObject.Find("AnchorCenter");
+			window.transform.parent = anchorCenter.transform;
 		}
 	}
 
@@ -433,10 +433,10 @@ public class MenuController : MonoBehaviour
 		// Searches the scene, so only one search window exists at a time.
 		if (Object.FindObjectOfType<SLSearchFriends>() == null)
 		{
-			GameObject gameObject = (GameObject)Object.Instantiate(Resources.Load("Prefabs/SLSearchFriends"), Vector3.zero, Quaternion.identity);
-			GameObject gameObject2 = GameObject.Find("AnchorTop");
-			gameObject.transform.parent = gameObject2.transform;
-			gameObject.transform.localPosition = new Vector3(-140f, -70f, -30f);
+			GameObject window = (GameObject)Object.Instantiate(Resources.Load("Prefabs/SLSearchFriends"), Vector3.zero, Quaternion.identity);
+			GameObject anchorTop = GameObject.Find("AnchorTop");
+			window.transform.parent = anchorTop.transform;
+			window.transform.localPosition = new Vector3(-140f, -70f, -30f);
 		}
 	}
 
@@ -444,17 +444,15 @@ public class MenuController : MonoBehaviour
 	{
 		if (Object.FindObjectOfType<SLStatistics>() == null)
 		{
-			GameObject gameObject = (GameObject)Object.Instantiate(Resources.Load("Prefabs/SLStatistics"), Vector3.zero, Quaternion.identity);
-			GameObject gameObject2 = GameObject.Find("AnchorTop");
-			gameObject.transform.parent = gameObject2.transform;
-			gameObject.transform.localPosition = new Vector3(-140f, -70f, -30f);
+			GameObject window = (GameObject)Object.Instantiate(Resources.Load("Prefabs/SLStatistics"), Vector3.zero, Quaternion.identity);
+			GameObject anchorTop = GameObject.Find("AnchorTop");
+			window.transform.parent = anchorTop.transform;
+			window.transform.localPosition = new Vector3(-140f, -70f, -30f);
 		}
 	}
 
 	public void buttonGoBack()
 	{
-		// Always true, so the profile window is always dismissed.
-		bool flag = true;
 		if (SWGM.shared.curMenuController.name.Equals("MenuOptions"))
 		{
 			// Leaving options restores the panel of the menu that opened it, using
@@ -468,10 +466,7 @@ public class MenuController : MonoBehaviour
 				MatchmakingInterfaceController.Instance.popIn();
 			}
 		}
-		if (flag)
-		{
-			DismissProfileWindow();
-		}
+		DismissProfileWindow();
 		DismissOptionsWindow();
 		// Leaving the friends menu disconnects and empties the list before the FSM goes back.
 		if (SWGM.shared.curMenuController.name.Equals("MenuPlayWithFriends"))
@@ -611,12 +606,12 @@ public class MenuController : MonoBehaviour
 		// this object.
 		if (string.IsNullOrEmpty(SWGM.PrimarySocialId))
 		{
-			string localizedString = ((SWProjectSettings.androidVersion != AndroidVersion.Amazon) ? SWHelper.GetLocalizedString("Google Play Service") : SWHelper.GetLocalizedString("Amazon Game Circle"));
-			string text = "< Log In >";
-			string str = "you have to be logged in in #social service#";
-			Hashtable hashtable = new Hashtable();
-			hashtable.Add("#social service#", localizedString);
-			SWGM.shared.ShowConfirmWindow(SWHelper.GetLocalizedPlaceholderExchangedString(str, hashtable), base.gameObject, null, "OnLogIn", null, text, false);
+			string serviceName = ((SWProjectSettings.androidVersion != AndroidVersion.Amazon) ? SWHelper.GetLocalizedString("Google Play Service") : SWHelper.GetLocalizedString("Amazon Game Circle"));
+			string buttonTitle = "< Log In >";
+			string message = "you have to be logged in in #social service#";
+			Hashtable placeholders = new Hashtable();
+			placeholders.Add("#social service#", serviceName);
+			SWGM.shared.ShowConfirmWindow(SWHelper.GetLocalizedPlaceholderExchangedString(message, placeholders), base.gameObject, null, "OnLogIn", null, buttonTitle, false);
 		}
 		else
 		{
@@ -715,8 +710,8 @@ public class MenuController : MonoBehaviour
 		if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 		{
 			SWDebug.Log("Show Leaderboards!");
-			SWGameCircleManager sWGameCircleManager = Object.FindObjectOfType(typeof(SWGameCircleManager)) as SWGameCircleManager;
-			sWGameCircleManager.ShowLeaderboard();
+			SWGameCircleManager gameCircleManager = Object.FindObjectOfType(typeof(SWGameCircleManager)) as SWGameCircleManager;
+			gameCircleManager.ShowLeaderboard();
 		}
 		else
 		{
@@ -729,8 +724,8 @@ public class MenuController : MonoBehaviour
 		if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 		{
 			SWDebug.Log("Show Achievements!");
-			SWGameCircleManager sWGameCircleManager = Object.FindObjectOfType(typeof(SWGameCircleManager)) as SWGameCircleManager;
-			sWGameCircleManager.ShowAchievements();
+			SWGameCircleManager gameCircleManager = Object.FindObjectOfType(typeof(SWGameCircleManager)) as SWGameCircleManager;
+			gameCircleManager.ShowAchievements();
 		}
 		else
 		{
