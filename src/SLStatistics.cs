@@ -54,7 +54,7 @@ public class SLStatistics : MonoBehaviour
 	private void DrawContent() {
 
 
-		float initialYpos = templateEntry.transform.localPosition.y;
+		float yPos = templateEntry.transform.localPosition.y;
 		float totalHeight = 0.0f;
 		bool showBackground = true;
 
@@ -66,31 +66,31 @@ public class SLStatistics : MonoBehaviour
 		// entryHeight is measured from this first full-size row only and reused for every later
 		// full-size row and gap, so all full-size rows are assumed to share this background
 		// height.
-		float entryHeight = AddStatisticLine("Best Score:",SWGM.shared.sgBestScore.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		float entryHeight = AddStatisticLine("Best Score:",SWGM.shared.sgBestScore.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
 		// The return value is ignored here, so this row is assumed to be the same height as the
 		// first.
-		AddStatisticLine("Average Score:",Mathf.Ceil(AverageScore).ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Average Score:",Mathf.Ceil(AverageScore).ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddStatisticLine("Total games played:",TotalGamesPlayed.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Total games played:",TotalGamesPlayed.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddStatisticLine("Total victories:",SWGM.shared.sgGamesWon.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Total victories:",SWGM.shared.sgGamesWon.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
 
-		AddStatisticLine("Win Rate:",SWHelper.WinRateFormat(WinRate),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Win Rate:",SWHelper.WinRateFormat(WinRate),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
@@ -98,227 +98,227 @@ public class SLStatistics : MonoBehaviour
 
 		// This is an empty gap one full row tall between sections. showBackground is not flipped
 		// here, so the striping carries on across the gap.
-		initialYpos -= entryHeight;
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 
 		// Against AI
-		AddStatisticLine("Total games vs AI:",TotalGamesAI.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Total games vs AI:",TotalGamesAI.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
 		// smallEntryHeight is measured from this first small row only and reused for every later
 		// small row.
-		float smallEntryHeight = AddSmallStatisticLine(SWHelper.GetLocalizedString("EASY"),TotalGamesAIEasy.ToString(),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		float smallEntryHeight = AddSmallStatisticLine(SWHelper.GetLocalizedString("EASY"),TotalGamesAIEasy.ToString(),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("NORMAL"),TotalGamesAINormal.ToString(),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("NORMAL"),TotalGamesAINormal.ToString(),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("HARD"),TotalGamesAIHard.ToString(),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("HARD"),TotalGamesAIHard.ToString(),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
 
 		// This is a half-row gap between sub-blocks. Like the section gaps, it adds to totalHeight
 		// but creates no row.
-		initialYpos -= entryHeight*0.5f;
+		yPos -= entryHeight*0.5f;
 		totalHeight += entryHeight*0.5f;
 
-		AddStatisticLine("Victories vs AI:",TotalVictoriesAI.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Victories vs AI:",TotalVictoriesAI.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("EASY"),SWGM.shared.sgGamesAIEasyWon.ToString(),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("EASY"),SWGM.shared.sgGamesAIEasyWon.ToString(),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("NORMAL"),SWGM.shared.sgGamesAINormalWon.ToString(),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("NORMAL"),SWGM.shared.sgGamesAINormalWon.ToString(),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("HARD"),SWGM.shared.sgGamesAIDifficultWon.ToString(),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("HARD"),SWGM.shared.sgGamesAIDifficultWon.ToString(),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		initialYpos -= entryHeight*0.5f;
+		yPos -= entryHeight*0.5f;
 		totalHeight += entryHeight*0.5f;
 
-		AddStatisticLine("Win Rate vs AI:",SWHelper.WinRateFormat(WinRateVsAI),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Win Rate vs AI:",SWHelper.WinRateFormat(WinRateVsAI),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("EASY"),SWHelper.WinRateFormat(WinRateVsAIEasy),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("EASY"),SWHelper.WinRateFormat(WinRateVsAIEasy),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("NORMAL"),SWHelper.WinRateFormat(WinRateVsAINormal),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("NORMAL"),SWHelper.WinRateFormat(WinRateVsAINormal),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine(SWHelper.GetLocalizedString("HARD"),SWHelper.WinRateFormat(WinRateVsAIHard),initialYpos,showBackground);
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine(SWHelper.GetLocalizedString("HARD"),SWHelper.WinRateFormat(WinRateVsAIHard),yPos,showBackground);
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
 
 
-		initialYpos -= entryHeight;
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 
 		// Online
-		AddStatisticLine("Total games online:",TotalGamesOnline.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Total games online:",TotalGamesOnline.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Fleet Battle",TotalGamesOnlineFleetBattle.ToString(),initialYpos,showBackground,"iconFleetBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Fleet Battle",TotalGamesOnlineFleetBattle.ToString(),yPos,showBackground,"iconFleetBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Air Battle",TotalGamesOnlineAirBattle.ToString(),initialYpos,showBackground,"iconAirBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Air Battle",TotalGamesOnlineAirBattle.ToString(),yPos,showBackground,"iconAirBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Space Battle",TotalGamesOnlineSpaceBattle.ToString(),initialYpos,showBackground,"iconSpaceBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Space Battle",TotalGamesOnlineSpaceBattle.ToString(),yPos,showBackground,"iconSpaceBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		initialYpos -= entryHeight*0.5f;
+		yPos -= entryHeight*0.5f;
 		totalHeight += entryHeight*0.5f;
 
-		AddStatisticLine("Victories online:",SWGM.shared.sgGamesOnlineWon.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Victories online:",SWGM.shared.sgGamesOnlineWon.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Fleet Battle",TotalVictoriesOnlineFleetBattle.ToString(),initialYpos,showBackground,"iconFleetBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Fleet Battle",TotalVictoriesOnlineFleetBattle.ToString(),yPos,showBackground,"iconFleetBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Air Battle",TotalVictoriesOnlineAirBattle.ToString(),initialYpos,showBackground,"iconAirBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Air Battle",TotalVictoriesOnlineAirBattle.ToString(),yPos,showBackground,"iconAirBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Space Battle",TotalVictoriesOnlineSpaceBattle.ToString(),initialYpos,showBackground,"iconSpaceBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Space Battle",TotalVictoriesOnlineSpaceBattle.ToString(),yPos,showBackground,"iconSpaceBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		initialYpos -= entryHeight*0.5f;
+		yPos -= entryHeight*0.5f;
 		totalHeight += entryHeight*0.5f;
 
-		AddStatisticLine("Win Rate Online:",SWHelper.WinRateFormat(WinRateOnline),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Win Rate Online:",SWHelper.WinRateFormat(WinRateOnline),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Fleet Battle",SWHelper.WinRateFormat(WinRateOnlineFleetBattle),initialYpos,showBackground,"iconFleetBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Fleet Battle",SWHelper.WinRateFormat(WinRateOnlineFleetBattle),yPos,showBackground,"iconFleetBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Air Battle",SWHelper.WinRateFormat(WinRateOnlineAirBattle),initialYpos,showBackground,"iconAirBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Air Battle",SWHelper.WinRateFormat(WinRateOnlineAirBattle),yPos,showBackground,"iconAirBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Space Battle",SWHelper.WinRateFormat(WinRateOnlineSpaceBattle),initialYpos,showBackground,"iconSpaceBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Space Battle",SWHelper.WinRateFormat(WinRateOnlineSpaceBattle),yPos,showBackground,"iconSpaceBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
 
 
-		initialYpos -= entryHeight;
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 
 		// Local
-		AddStatisticLine("Total games local:",TotalGamesLocal.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Total games local:",TotalGamesLocal.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Fleet Battle",TotalGamesLocalFleetBattle.ToString(),initialYpos,showBackground,"iconFleetBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Fleet Battle",TotalGamesLocalFleetBattle.ToString(),yPos,showBackground,"iconFleetBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Air Battle",TotalGamesLocalAirBattle.ToString(),initialYpos,showBackground,"iconAirBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Air Battle",TotalGamesLocalAirBattle.ToString(),yPos,showBackground,"iconAirBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Space Battle",TotalGamesLocalSpaceBattle.ToString(),initialYpos,showBackground,"iconSpaceBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Space Battle",TotalGamesLocalSpaceBattle.ToString(),yPos,showBackground,"iconSpaceBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		initialYpos -= entryHeight*0.5f;
+		yPos -= entryHeight*0.5f;
 		totalHeight += entryHeight*0.5f;
 
-		AddStatisticLine("Victories local:",SWGM.shared.sgGamesLocalWon.ToString(),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Victories local:",SWGM.shared.sgGamesLocalWon.ToString(),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Fleet Battle",TotalVictoriesLocalFleetBattle.ToString(),initialYpos,showBackground,"iconFleetBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Fleet Battle",TotalVictoriesLocalFleetBattle.ToString(),yPos,showBackground,"iconFleetBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Air Battle",TotalVictoriesLocalAirBattle.ToString(),initialYpos,showBackground,"iconAirBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Air Battle",TotalVictoriesLocalAirBattle.ToString(),yPos,showBackground,"iconAirBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Space Battle",TotalVictoriesLocalSpaceBattle.ToString(),initialYpos,showBackground,"iconSpaceBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Space Battle",TotalVictoriesLocalSpaceBattle.ToString(),yPos,showBackground,"iconSpaceBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		initialYpos -= entryHeight*0.5f;
+		yPos -= entryHeight*0.5f;
 		totalHeight += entryHeight*0.5f;
 
 
-		AddStatisticLine("Win Rate Local:",SWHelper.WinRateFormat(WinRateLocal),initialYpos,showBackground);
-		initialYpos -= entryHeight;
+		AddStatisticLine("Win Rate Local:",SWHelper.WinRateFormat(WinRateLocal),yPos,showBackground);
+		yPos -= entryHeight;
 		totalHeight += entryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Fleet Battle",SWHelper.WinRateFormat(WinRateLocalFleetBattle),initialYpos,showBackground,"iconFleetBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Fleet Battle",SWHelper.WinRateFormat(WinRateLocalFleetBattle),yPos,showBackground,"iconFleetBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Air Battle",SWHelper.WinRateFormat(WinRateLocalAirBattle),initialYpos,showBackground,"iconAirBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Air Battle",SWHelper.WinRateFormat(WinRateLocalAirBattle),yPos,showBackground,"iconAirBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		AddSmallStatisticLine("Space Battle",SWHelper.WinRateFormat(WinRateLocalSpaceBattle),initialYpos,showBackground,"iconSpaceBattle");
-		initialYpos -= smallEntryHeight;
+		AddSmallStatisticLine("Space Battle",SWHelper.WinRateFormat(WinRateLocalSpaceBattle),yPos,showBackground,"iconSpaceBattle");
+		yPos -= smallEntryHeight;
 		totalHeight += smallEntryHeight;
 		showBackground = !showBackground;
 
-		initialYpos -= entryHeight*0.5f;
+		yPos -= entryHeight*0.5f;
 		totalHeight += entryHeight*0.5f;
 
 
