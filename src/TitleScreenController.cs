@@ -18,7 +18,7 @@ public class TitleScreenController : MonoBehaviour {
     //positions
     private Vector3 offsetOutTitle;
     private Vector3 offsetInTitle;
-    private Vector3 offsetBlopTop;
+    private Vector3 offsetBlobTop;
 
     //tweens
     GoTween tweenBlobTop;
@@ -28,7 +28,7 @@ public class TitleScreenController : MonoBehaviour {
             SWDebug.Log("is START");
         }
         offsetInTitle = titleTitle.transform.localPosition;
-        offsetBlopTop = titleBlobTop.transform.localPosition;
+        offsetBlobTop = titleBlobTop.transform.localPosition;
 
         tk2dCamera camera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<tk2dCamera>();
         // Off-screen title position lies half a scaled screen height above its resting place.
@@ -94,7 +94,7 @@ public class TitleScreenController : MonoBehaviour {
         // Restarted only after popOut destroyed it; the position reset keeps the drift anchored to
         // its original spot.
         if(tweenBlobTop == null) {
-            titleBlobTop.transform.localPosition = offsetBlopTop;
+            titleBlobTop.transform.localPosition = offsetBlobTop;
             tweenBlobTop = Go.to(titleBlobTop.transform, tweenBlobTopDuration, new GoTweenConfig().setEaseType(GoEaseType.SineInOut).vector3Prop("localPosition", new Vector3(titleBlobTop.transform.localPosition.x + 100,titleBlobTop.transform.localPosition.y,titleBlobTop.transform.localPosition.z)).setIterations(-1, GoLoopType.PingPong));
         }
 
