@@ -111,9 +111,9 @@ public class StartSceneController : MonoBehaviour {
     /// </summary>
     void CleanUpSceneAtStart() {
         //destroy all other NEtwork Managers
-        SWNetworkManager[] manager = FindObjectsOfType(typeof(SWNetworkManager)) as SWNetworkManager[];
+        SWNetworkManager[] managers = FindObjectsOfType(typeof(SWNetworkManager)) as SWNetworkManager[];
         bool destroy = false;
-        foreach(var man in manager) {
+        foreach(var man in managers) {
             if(destroy)
                 DestroyObject(man.gameObject);
             else
@@ -121,9 +121,9 @@ public class StartSceneController : MonoBehaviour {
         }
 
         //destroy all game circle managers
-        GameCircleManager[] gameCircle = FindObjectsOfType(typeof(GameCircleManager)) as GameCircleManager[];
+        GameCircleManager[] gameCircleManagers = FindObjectsOfType(typeof(GameCircleManager)) as GameCircleManager[];
         destroy = false;
-        foreach (var man in gameCircle) {
+        foreach (var man in gameCircleManagers) {
             if (destroy)
                 DestroyObject(man.gameObject);
             else
