@@ -165,10 +165,10 @@ public class ProfileController : MonoBehaviour
         // Keeps a second press from opening another country selector.
         buttonFlag.enabled = false;
 
-        GameObject currentFlag = (GameObject)Instantiate(Resources.Load("Prefabs/SLSelectCountry"), Vector3.zero, Quaternion.identity);
+        GameObject countrySelect = (GameObject)Instantiate(Resources.Load("Prefabs/SLSelectCountry"), Vector3.zero, Quaternion.identity);
         GameObject anchorTop = GameObject.Find("AnchorTop");
-        currentFlag.transform.parent = anchorTop.transform;
-        currentFlag.transform.localPosition = new Vector3(-95, -60, -30);
+        countrySelect.transform.parent = anchorTop.transform;
+        countrySelect.transform.localPosition = new Vector3(-95, -60, -30);
     }
 
     public void SetButtonFlag(string countryName)
