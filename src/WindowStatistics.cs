@@ -17,7 +17,7 @@ public class WindowStatistics : MonoBehaviour
 		// Awake runs before Start, so this captures the inspector position as the on-screen target
 		// before Start moves the window off screen.
 		offsetIn = transform.localPosition;
-		tk2dCamera cam = GameObject.FindGameObjectWithTag ("MainCamera").GetComponent<tk2dCamera>() as tk2dCamera;
+		tk2dCamera cam = GameObject.FindGameObjectWithTag ("MainCamera").GetComponent<tk2dCamera>();
 		// Off-screen rest point keeps x and z and puts y at 1.8 times the camera's scaled height.
 		// For example, a scaled height of 640 gives y = 1152.
 		offsetOut = new Vector3(offsetIn.x,cam.ScaledResolution.y*1.8f,transform.localPosition.z);
