@@ -346,7 +346,7 @@ public class SLStatistics : MonoBehaviour
 
 		// This clone becomes a sibling of the template and copies its x, z, rotation and scale;
 		// only y differs.
-		DefaultListEntry tempEntry = (DefaultListEntry)Instantiate(templateEntry);
+		DefaultListEntry tempEntry = Instantiate(templateEntry);
 		tempEntry.name = "defaultEntry";
 		tempEntry.transform.parent = templateEntry.transform.parent;
 		tempEntry.transform.localPosition = new Vector3(templateEntry.transform.localPosition.x,yPos,templateEntry.transform.localPosition.z);
@@ -372,7 +372,7 @@ public class SLStatistics : MonoBehaviour
 
 	private float AddSmallStatisticLine(string descriptionStatistic, string valueStatistic, float yPos, bool showBackground = false, string iconName = null) {
 		
-		DefaultListEntry tempEntry = (DefaultListEntry)Instantiate(templateSmallEntry);
+		DefaultListEntry tempEntry = Instantiate(templateSmallEntry);
 		tempEntry.name = "defaultSmallEntry";
 		// Small rows are parented under templateEntry's parent, not templateSmallEntry's, so both
 		// kinds of row share one container.
