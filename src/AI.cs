@@ -70,7 +70,7 @@ public partial class AI : MonoBehaviour
     /// Takes over shooting for a player mid-game: only tiles still in the NONE state are added,
     /// because the rest were already shot. Unlike SetupAI, this does not call AdditionalSetup.
     /// </summary>
-    public void SetupAIForForDisconnectedOpponent(PlayerController pc, PlayerController opponent)
+    public void SetupAIForDisconnectedOpponent(PlayerController pc, PlayerController opponent)
     {
         gcOpponent = opponent.gridController;
         pc.ai = this;

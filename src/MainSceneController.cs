@@ -289,7 +289,7 @@ public class MainSceneController : MonoBehaviour
 		SWGM.shared.aiType = AITYPE.OnlineOverride;
 		
 		AI ai= tmpLocal.gameObject.AddComponent<AI>();
-		ai.SetupAIForForDisconnectedOpponent(tmpLocal, tmpOpponent);
+		ai.SetupAIForDisconnectedOpponent(tmpLocal, tmpOpponent);
 		
 		SWDebug.Log("Current State:" + fsmGameLoop.ActiveStateName);
 		// The AI is started here only if the disconnected side already owns the turn and the FSM
