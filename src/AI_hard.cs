@@ -53,7 +53,7 @@ public class AI_hard : AI_normal
     {
         if (targetTile.state == tileState.HIT)
         {
-            hitlist.Add(new Vector2((float)targetTile.x, (float)targetTile.y));
+            hitlist.Add(new Vector2(targetTile.x, targetTile.y));
         }
     }
 
@@ -237,7 +237,7 @@ public class AI_hard : AI_normal
     {
         int maxValue = 0;
 
-        int invalidPositons = 0;
+        int invalidPositions = 0;
 
         foreach (ShipController ship in listRemainingShips)
         {
@@ -294,7 +294,7 @@ public class AI_hard : AI_normal
                             }
                             if (currentPatternValue < 0)
                             {
-                                ++invalidPositons;
+                                ++invalidPositions;
                             }
                             else
                             {
@@ -399,7 +399,7 @@ public class AI_hard : AI_normal
     {
         int highestPriorityValue = 0;
         searchMap.Clear();
-        ArrayList colapseList = new ArrayList();
+        ArrayList collapseList = new ArrayList();
         foreach (GridTile gridTile in availableTiles)
         {
             bool isfield_free = false;
@@ -419,7 +419,7 @@ public class AI_hard : AI_normal
                 }
                 if (validPattern) { isfield_free = true; }
             }
-            if (!isfield_free) { colapseList.Add(gridTile); }
+            if (!isfield_free) { collapseList.Add(gridTile); }
             else { searchMap.Add(ptp); }
             if (ptp.priority > highestPriorityValue)
             {
@@ -429,7 +429,7 @@ public class AI_hard : AI_normal
 
         // Removal happens after the loop, because changing availableTiles during its foreach would
         // throw.
-        foreach (GridTile g in colapseList)
+        foreach (GridTile g in collapseList)
         {
             SWDebug.Log("Delete : " + g.x + " / " + g.y);
             availableTiles.Remove(g);

@@ -46,7 +46,7 @@ public class AI_normal : AI
     {
         if (targetTile.state == tileState.HIT)
         {
-            hitlist.Add(new Vector2((float)targetTile.x, (float)targetTile.y));
+            hitlist.Add(new Vector2(targetTile.x, targetTile.y));
         }
     }
 
