@@ -25,7 +25,7 @@ public class ShipController : MonoBehaviour {
 	
 	public List<Vector2> normalizedShipPoints;
 	public Vector2 centerNormalizedShipPoints = Vector2.zero;
-	public Vector2 sizeNormalizedShiptPoints = Vector2.zero;
+	public Vector2 sizeNormalizedShipPoints = Vector2.zero;
 	
 	[HideInInspector()]
 	public List<GameObject> listHitPoints;
@@ -164,8 +164,8 @@ public class ShipController : MonoBehaviour {
 			// Uses the scaled tile size. Example: 10 tiles wide, tile size 1, scale 2 puts xMin at
 			// position.x - 10.
 			float tileSize = gridController.gridTileSize*gridController.transform.localScale.x;
-			float xMin = gridController.transform.position.x - ((float)gridController.gridWidth*tileSize)*0.5f;
-			float yMax = gridController.transform.position.y + ((float)gridController.gridHeight*tileSize)*0.5f;
+			float xMin = gridController.transform.position.x - (gridController.gridWidth*tileSize)*0.5f;
+			float yMax = gridController.transform.position.y + (gridController.gridHeight*tileSize)*0.5f;
 			float y = yMax;
 
 			// columnIterator walks the rows from the top and becomes the y index; rowIterator
@@ -377,8 +377,8 @@ public class ShipController : MonoBehaviour {
 		Vector2 maxPoint = new Vector2(maxx, maxy);
 		
 		//gets size of ship in "Points"
-		sizeNormalizedShiptPoints.x = maxPoint.x - minPoint.x;
-		sizeNormalizedShiptPoints.y = maxPoint.y - minPoint.y;
+		sizeNormalizedShipPoints.x = maxPoint.x - minPoint.x;
+		sizeNormalizedShipPoints.y = maxPoint.y - minPoint.y;
 		
 		
 		
@@ -391,7 +391,7 @@ public class ShipController : MonoBehaviour {
 			normalizedShipPoints.Clear();
 		}
 		//calculates center point 
-		centerNormalizedShipPoints = new Vector2(Mathf.Floor(((float)sizeNormalizedShiptPoints.x+1)*anchorPoint.x), Mathf.Floor(((float)sizeNormalizedShiptPoints.y+1)*anchorPoint.y));
+		centerNormalizedShipPoints = new Vector2(Mathf.Floor((sizeNormalizedShipPoints.x+1)*anchorPoint.x), Mathf.Floor((sizeNormalizedShipPoints.y+1)*anchorPoint.y));
 
 		
 		// Hit-point sprites are spaced at 0.8 of a tile.
@@ -409,7 +409,7 @@ public class ShipController : MonoBehaviour {
 			
 			//these need to be inverted for y
 			Vector2 calcVector = new Vector2(vec.x - minx,
-			    sizeNormalizedShiptPoints.y-(vec.y-miny));	//invert y calc  
+			    sizeNormalizedShipPoints.y-(vec.y-miny));	//invert y calc  
 			
 			normalizedShipPoints.Add(calcVector);
 			
@@ -429,15 +429,15 @@ public class ShipController : MonoBehaviour {
 		}
 	}
 	public void RotateShipPointsCCW(){
-		normalizedShipPoints = AI.Rotate2dPointsCCW(normalizedShipPoints,sizeNormalizedShiptPoints.y);
+		normalizedShipPoints = AI.Rotate2dPointsCCW(normalizedShipPoints,sizeNormalizedShipPoints.y);
 		
 		// Example: center (1,0) with size (2,0) becomes (0,1), and size becomes (0,2).
-		centerNormalizedShipPoints = new Vector2( -centerNormalizedShipPoints.y + sizeNormalizedShiptPoints.y, centerNormalizedShipPoints.x);
+		centerNormalizedShipPoints = new Vector2( -centerNormalizedShipPoints.y + sizeNormalizedShipPoints.y, centerNormalizedShipPoints.x);
 
 		//flip for switched axis
-		float temp = sizeNormalizedShiptPoints.x ;
-		sizeNormalizedShiptPoints.x = sizeNormalizedShiptPoints.y;
-		sizeNormalizedShiptPoints.y = temp;
+		float temp = sizeNormalizedShipPoints.x ;
+		sizeNormalizedShipPoints.x = sizeNormalizedShipPoints.y;
+		sizeNormalizedShipPoints.y = temp;
 	}
 	
 	public List<Vector2> GetOccupiedTilesByGrid(){
