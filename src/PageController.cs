@@ -107,11 +107,11 @@ public class PageController : MonoBehaviour
         divController = GameObject.Find("Divider").GetComponent<DividerController>();
 
         tk2dCamera tkCam = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<tk2dCamera>();
-        float sceenHeight = tkCam.ScaledResolution.y;
+        float screenHeight = tkCam.ScaledResolution.y;
         float effectBaseHeight = bgEffect.GetComponent<tk2dSprite>().GetUntrimmedBounds().size.y;
         // Scales the effect to fill screen height. For example, a 768 high screen and a 256 high
         // sprite give 3.0 for the in scale and 3.5 for the out scale.
-        this.effectInScale = (float)(sceenHeight / (float)(effectBaseHeight));
+        this.effectInScale = screenHeight / effectBaseHeight;
         float effectOutScale = this.effectInScale + this.effectOutDeltaScale;
 
         bgEffect.transform.localScale = new Vector3(effectOutScale, effectOutScale, 1.0f);
@@ -139,9 +139,9 @@ public class PageController : MonoBehaviour
 		divController = GameObject.Find ("Divider").GetComponent<DividerController> ();
 
 		tk2dCamera tkCam = GameObject.FindGameObjectWithTag ("MainCamera").GetComponent<tk2dCamera> ();
-		float sceenHeight = tkCam.ScaledResolution.y;
+		float screenHeight = tkCam.ScaledResolution.y;
 		float effectBaseHeight = bgEffect.GetComponent<tk2dSprite> ().GetUntrimmedBounds ().size.y;
-		this.effectInScale = (float)(sceenHeight / (float)(effectBaseHeight));
+		this.effectInScale = screenHeight / effectBaseHeight;
 		float effectOutScale = this.effectInScale + this.effectOutDeltaScale;
 
 		bgEffect.transform.localScale = new Vector3 (effectOutScale, effectOutScale, 1.0f);
@@ -456,9 +456,9 @@ public class PageController : MonoBehaviour
                 // seriesString stays null for any series other than these three.
                 string locaKey = "first_play_vsFBABSB";
                 string localizedString;
-                Hashtable replacableHashtable = new Hashtable();
-                replacableHashtable.Add("#game#", seriesString);
-                localizedString = SWHelper.GetLocalizedPlaceholderExchangedString(locaKey, replacableHashtable);
+                Hashtable replaceableHashtable = new Hashtable();
+                replaceableHashtable.Add("#game#", seriesString);
+                localizedString = SWHelper.GetLocalizedPlaceholderExchangedString(locaKey, replaceableHashtable);
 
                 SWGM.shared.ShowBigWindow(localizedString, this.gameObject, "BigWindowClosed", SWHelper.GetLocalizedString("< Close >"), (bool obj) => {
                     SWDebug.Log("dont show is :" + obj);
