@@ -83,7 +83,7 @@ public class DividerController : MonoBehaviour {
         // The chat button is parked at x = 100 until showTransitionText tweens it back.
         chatButton.transform.localPosition = new Vector3(100, chatButton.transform.localPosition.y, chatButton.transform.localPosition.z);
         AudioSource audioSource = MasterAudio.GrabGroup("ScrollOpen").GetComponentInChildren<AudioSource>();
-        float diciDuration = audioSource.clip.length;
+        float clipDuration = audioSource.clip.length;
         
 		MasterAudio.PlaySound("ScrollOpen");
         
@@ -93,22 +93,22 @@ public class DividerController : MonoBehaviour {
         
 		// The tween lasts as long as the ScrollOpen clip, so the growth matches the sound. The
 		// text slides in only after it completes.
-		Go.to(bgDivider, diciDuration, new GoTweenConfig().setEaseType(GoEaseType.SineInOut).vector2Prop("dimensions", new Vector2(bgDivider.dimensions.x, divYDimension)).onComplete(delegate(AbstractGoTween obj) { showTransitionText(); }));
+		Go.to(bgDivider, clipDuration, new GoTweenConfig().setEaseType(GoEaseType.SineInOut).vector2Prop("dimensions", new Vector2(bgDivider.dimensions.x, divYDimension)).onComplete(delegate(AbstractGoTween obj) { showTransitionText(); }));
         
 		bgDivider.color = new Color(1f, 1f, 1f, 0f);
         // The fade takes half the clip length, so the divider is fully opaque midway through
         // growing.
-        Go.to(bgDivider, diciDuration * 0.5f, new GoTweenConfig().setEaseType(GoEaseType.SineInOut).colorProp("color", new Color(1f, 1f, 1f, 1f)));
+        Go.to(bgDivider, clipDuration * 0.5f, new GoTweenConfig().setEaseType(GoEaseType.SineInOut).colorProp("color", new Color(1f, 1f, 1f, 1f)));
     }
 
     void showTransitionText()
     {
         AudioSource audioSource = MasterAudio.GrabGroup("ScrollIn").GetComponentInChildren<AudioSource>();
-        float diciDuration = audioSource.clip.length;
+        float clipDuration = audioSource.clip.length;
         
 		MasterAudio.PlaySound("ScrollIn");
        
-		Go.to(textInfo.transform, diciDuration,  new GoTweenConfig().setEaseType(GoEaseType.BackOut).vector3Prop("localPosition", offsetTextIn));
-		Go.to(chatButton.transform, diciDuration,  new GoTweenConfig().setEaseType(GoEaseType.BackOut).vector3Prop("localPosition", chatButtonStartPosition));
+		Go.to(textInfo.transform, clipDuration,  new GoTweenConfig().setEaseType(GoEaseType.BackOut).vector3Prop("localPosition", offsetTextIn));
+		Go.to(chatButton.transform, clipDuration,  new GoTweenConfig().setEaseType(GoEaseType.BackOut).vector3Prop("localPosition", chatButtonStartPosition));
     }
 }
