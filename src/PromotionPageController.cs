@@ -154,7 +154,7 @@ public class PromotionPageController : MonoBehaviour {
 		}
 		
 		
-		profile = transform.FindChild("Profile").gameObject.GetComponent<ProfileController>() as ProfileController;
+		profile = transform.FindChild("Profile").gameObject.GetComponent<ProfileController>();
 		
 		// hide subs/value initially so we can animate in
 		textTotal.enabled = false;
@@ -282,8 +282,8 @@ public class PromotionPageController : MonoBehaviour {
 		GridController enemyGrid = enemy.gridController;
 		
 		// ensure the units are rendered
-		foreach	(GameObject gui in enemy.listShips) {
-			MeshRenderer render = gui.GetComponent<MeshRenderer>();
+		foreach	(GameObject ship in enemy.listShips) {
+			MeshRenderer render = ship.GetComponent<MeshRenderer>();
 			if(render != null)
 				render.enabled = true;
 		}
