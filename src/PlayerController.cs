@@ -375,7 +375,7 @@ public class PlayerController : MonoBehaviour {
 	/// The result is clamped to at least 1, so the miss bonus never lowers a score.
 	/// </summary>
 	public float GetMultiplierForMisses(int misses) {
-		return Mathf.Max(1f, SWGM.shared.msc.bonusCurve.Evaluate((float)misses));
+		return Mathf.Max(1f, SWGM.shared.msc.bonusCurve.Evaluate(misses));
 	}
 
 	#region achievements
