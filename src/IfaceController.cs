@@ -146,14 +146,14 @@ public class IfaceController : MonoBehaviour {
     PlayerController pc = SWGM.shared.msc.curPlayer;
 
     string str = ES2.Load<string>(slotname+"?tag=data", sgSettings );
-    var nd = (Dictionary<string,object>)Json.Deserialize(str);
+    var positions = (Dictionary<string,object>)Json.Deserialize(str);
 
     // A ship missing from the save is logged and left where it is. Saved names with no matching
     // ship are ignored.
     foreach(GameObject go in pc.listShips) {
       ShipController sc = go.GetComponent<ShipController>();
-      if(nd.ContainsKey(sc.name)) {
-        sc.SetShipPositionByData((Dictionary<string, object>)nd[sc.name]);
+      if(positions.ContainsKey(sc.name)) {
+        sc.SetShipPositionByData((Dictionary<string, object>)positions[sc.name]);
       } else {
         Debug.LogError("No key: " + sc.name + " found!");
       }
