@@ -220,7 +220,7 @@ public class PromotionPageController : MonoBehaviour {
 		profileData.Add("Lost",SWGM.shared.sgGamesLost);
 		profileData.Add("Level",(int)SWGM.shared.msc.htResult["previousLevel"]);
 		profileData.Add("Points",(int)SWGM.shared.msc.htResult["previousScore"]);
-		profileData.Add("Series",1);
+		profileData.Add("Series",(int)PlayerGameSeries.FleetBattle);
 		profile.InsertPlayerData(profileData);
 		
 		profile.gameObject.SetActive(false);
