@@ -1010,8 +1010,8 @@ public class SWNetworkManager : TNBehaviour {
     {
         // The opponent is remembered so stats can be updated if this player later quits the match.
         opponentPlayer = opponent;
-        // ostate 1 is synced before joining so other friends see this player as busy.
-        TNManager.playerDataNode.SetChild("ostate", (int)1); // notify the opponent that we are playing
+        // ostate inGame is synced before joining so other friends see this player as busy.
+        TNManager.playerDataNode.SetChild("ostate", (int)PlayerOnlineState.inGame); // notify the opponent that we are playing
         //announce to update server player data field
         TNManager.SyncPlayerData();
         TNManager.JoinChannel(channelId, null, false, 2, password);
@@ -1242,11 +1242,11 @@ public class SWNetworkManager : TNBehaviour {
         if (SWGM.shared.gameType == GAMETYPE.GAME_ONLINE)
         {
             
-            // ostate 1 is synced with the player data before the random channel join, so other
+            // ostate inGame is synced with the player data before the random channel join, so other
             // clients see this player as busy.
             if (success)
             {
-                TNManager.playerDataNode.SetChild("ostate", (int)1); // notify the opponent that we are playing
+                TNManager.playerDataNode.SetChild("ostate", (int)PlayerOnlineState.inGame); // notify the opponent that we are playing
                 TNet_sendGeneralUserData();
                 TNManager.JoinRandomGameChannel(null, false, 2, MatchmakingInterfaceController.matchmakingPassword, MatchmakingInterfaceController.thisSeries, MatchmakingInterfaceController.validGames);
             }
@@ -1261,8 +1261,8 @@ public class SWNetworkManager : TNBehaviour {
             if (success)
             {
                 // Friend mode connects without joining a channel, so the player is announced as
-                // free (ostate 0).
-                TNManager.playerDataNode.SetChild("ostate", (int)0); // notify the opponent that we are not playing
+                // free (ostate onOverviewScreen).
+                TNManager.playerDataNode.SetChild("ostate", (int)PlayerOnlineState.onOverviewScreen); // notify the opponent that we are not playing
                 TNet_sendGeneralUserData();
                 SLFriendsList.current.OnConnectedToServer();
             }
@@ -1275,7 +1275,7 @@ public class SWNetworkManager : TNBehaviour {
         {
             if (success)
             {
-                TNManager.playerDataNode.SetChild("ostate", (int)1); // notify the opponent that we are playing
+                TNManager.playerDataNode.SetChild("ostate", (int)PlayerOnlineState.inGame); // notify the opponent that we are playing
                 TNet_sendGeneralUserData();
                 // isLocalNetworkConnectChannel selects joining an existing LAN channel. Otherwise
                 // this client creates the channel and waits as player 1.
@@ -1517,7 +1517,7 @@ public class SWNetworkManager : TNBehaviour {
         }
 
         //bug fix for strange behaviours that always get detected to early!
-        TNManager.playerDataNode.SetChild("ostate", 1);
+        TNManager.playerDataNode.SetChild("ostate", (int)PlayerOnlineState.inGame);
         TNManager.SyncPlayerData();
 
 
