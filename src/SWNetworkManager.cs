@@ -801,7 +801,7 @@ public class SWNetworkManager : TNBehaviour {
         _bluetoothConnectingToServer = false;
         // Once the Bluetooth link is up, the Unity network session is opened to the loopback
         // address on the Bluetooth port.
-        NetworkConnectionError error = Network.Connect(LocalIp, (int)SWProjectSettings.Bluetooth_Port);
+        NetworkConnectionError error = Network.Connect(LocalIp, SWProjectSettings.Bluetooth_Port);
         SWDebug.Log("NETWORK ERROR:" + error.ToString());
     }
 
@@ -1110,8 +1110,8 @@ public class SWNetworkManager : TNBehaviour {
 
         //start udp server
         TNet_createUDPLobbyClient(); // the LobbyClient will ask the server what games are running
-        // Hosting and searching both listen on UDP 11115, the value of searchLocalServerPort.
-        TNManager.StartUDP(11115);
+        // Hosting and searching both listen on the same UDP port.
+        TNManager.StartUDP(searchLocalServerPort);
 
         //start local lobby server
         int serverPort = localServerGamePort;
@@ -1148,7 +1148,7 @@ public class SWNetworkManager : TNBehaviour {
         TNet_createUDPLobbyClient(); // the LobbyClient will ask the server what games are running
         TNManager.StartUDP(port);
         GameObject fe = (GameObject)Instantiate(Resources.Load("Prefabs/SLSelectNetworkGame"), Vector3.zero, Quaternion.identity);
-        GameObject anchor = (GameObject)GameObject.Find("AnchorTop");
+        GameObject anchor = GameObject.Find("AnchorTop");
         // Requires an object named "AnchorTop" in the scene. GameObject.Find returns null
         // otherwise and the parent assignment throws.
         fe.transform.parent = anchor.transform;
@@ -1310,7 +1310,7 @@ public class SWNetworkManager : TNBehaviour {
         // Set general data
         TNManager.playerDataNode.SetChild("country", SWGM.shared.sgCountry);
         // netVersion travels with the player data so both sides can compare protocol versions.
-        TNManager.playerDataNode.SetChild("netv", (int)netVersion);
+        TNManager.playerDataNode.SetChild("netv", netVersion);
 
         if (SWGM.shared.optionsChat)
         {
@@ -1999,10 +1999,10 @@ public class SWNetworkManager : TNBehaviour {
             int channelId = reader.ReadInt32();
             int playerCount = reader.ReadUInt16();
             int playerLimit = reader.ReadUInt16();
-            bool firstFlag = reader.ReadBoolean();
-            bool secondFlag = reader.ReadBoolean();
-            string script = reader.ReadString();
-            string password = reader.ReadString();
+            bool isLocked = reader.ReadBoolean();
+            bool isPersistent = reader.ReadBoolean();
+            string levelName = reader.ReadString();
+            string channelData = reader.ReadString();
             SWDebug.Log("Channel:" + channelId + " - " + playerCount + " Players");
         
         }
