@@ -687,7 +687,7 @@ public class MenuController : MonoBehaviour
 		}
 		else if (SWNetworkManager.useUNetNetworking)
 		{
-			UNetManager.current.StartLANCLient();
+			UNetManager.current.StartLANClient();
 		}
 		else
 		{

@@ -72,7 +72,7 @@ public class UNetManager : NetworkManager
 				}
 		}
 
-		public void StartLANCLient ()
+		public void StartLANClient ()
 		{
 				isServer = false;
 				isCrossNetConnection = false;
@@ -107,20 +107,20 @@ public class UNetManager : NetworkManager
 		{
 				SWDebug.Log ("Register RPC handlers");
 				if (isServer) {
-						NetworkServer.RegisterHandler (500, OnRPC_Player1PlacedShips);
-						NetworkServer.RegisterHandler (501, OnRPC_Player2PlacedShips);
-						NetworkServer.RegisterHandler (502, OnRPC_PlayerDataReceived);
-						NetworkServer.RegisterHandler (503, OnRPC_ShipPositionDataReceived);
-						NetworkServer.RegisterHandler (504, OnRPC_ShotReceived);
-						NetworkServer.RegisterHandler (510, OnRPC_OpponentFinishedGame);
+						NetworkServer.RegisterHandler (SWMsgType.MSG_PLAYER_1_PLACED_SHIPS, OnRPC_Player1PlacedShips);
+						NetworkServer.RegisterHandler (SWMsgType.MSG_PLAYER_2_PLACED_SHIPS, OnRPC_Player2PlacedShips);
+						NetworkServer.RegisterHandler (SWMsgType.MSG_SEND_PLAYERDATA, OnRPC_PlayerDataReceived);
+						NetworkServer.RegisterHandler (SWMsgType.MSG_SET_SHIPPOSITION, OnRPC_ShipPositionDataReceived);
+						NetworkServer.RegisterHandler (SWMsgType.MSG_SHOOT_AT_TILE, OnRPC_ShotReceived);
+						NetworkServer.RegisterHandler (SWMsgType.MSG_OPPONENT_FINISHED_GAME, OnRPC_OpponentFinishedGame);
 
 				} else {
-						client.RegisterHandler (500, OnRPC_Player1PlacedShips);
-						client.RegisterHandler (501, OnRPC_Player2PlacedShips);
-						client.RegisterHandler (502, OnRPC_PlayerDataReceived);
-						client.RegisterHandler (503, OnRPC_ShipPositionDataReceived);
-						client.RegisterHandler (504, OnRPC_ShotReceived);
-						client.RegisterHandler (510, OnRPC_OpponentFinishedGame);
+						client.RegisterHandler (SWMsgType.MSG_PLAYER_1_PLACED_SHIPS, OnRPC_Player1PlacedShips);
+						client.RegisterHandler (SWMsgType.MSG_PLAYER_2_PLACED_SHIPS, OnRPC_Player2PlacedShips);
+						client.RegisterHandler (SWMsgType.MSG_SEND_PLAYERDATA, OnRPC_PlayerDataReceived);
+						client.RegisterHandler (SWMsgType.MSG_SET_SHIPPOSITION, OnRPC_ShipPositionDataReceived);
+						client.RegisterHandler (SWMsgType.MSG_SHOOT_AT_TILE, OnRPC_ShotReceived);
+						client.RegisterHandler (SWMsgType.MSG_OPPONENT_FINISHED_GAME, OnRPC_OpponentFinishedGame);
 				}
 		}
 
@@ -128,19 +128,19 @@ public class UNetManager : NetworkManager
 		{
 				if (client != null) {
 						if (isServer) {
-								NetworkServer.UnregisterHandler (500);
-								NetworkServer.UnregisterHandler (501);
-								NetworkServer.UnregisterHandler (502);
-								NetworkServer.UnregisterHandler (503);
-								NetworkServer.UnregisterHandler (504);
-								NetworkServer.UnregisterHandler (510);
+								NetworkServer.UnregisterHandler (SWMsgType.MSG_PLAYER_1_PLACED_SHIPS);
+								NetworkServer.UnregisterHandler (SWMsgType.MSG_PLAYER_2_PLACED_SHIPS);
+								NetworkServer.UnregisterHandler (SWMsgType.MSG_SEND_PLAYERDATA);
+								NetworkServer.UnregisterHandler (SWMsgType.MSG_SET_SHIPPOSITION);
+								NetworkServer.UnregisterHandler (SWMsgType.MSG_SHOOT_AT_TILE);
+								NetworkServer.UnregisterHandler (SWMsgType.MSG_OPPONENT_FINISHED_GAME);
 						} else {
-								client.UnregisterHandler (500);
-								client.UnregisterHandler (501);
-								client.UnregisterHandler (502);
-								client.UnregisterHandler (503);
-								client.UnregisterHandler (504);
-								client.UnregisterHandler (510);
+								client.UnregisterHandler (SWMsgType.MSG_PLAYER_1_PLACED_SHIPS);
+								client.UnregisterHandler (SWMsgType.MSG_PLAYER_2_PLACED_SHIPS);
+								client.UnregisterHandler (SWMsgType.MSG_SEND_PLAYERDATA);
+								client.UnregisterHandler (SWMsgType.MSG_SET_SHIPPOSITION);
+								client.UnregisterHandler (SWMsgType.MSG_SHOOT_AT_TILE);
+								client.UnregisterHandler (SWMsgType.MSG_OPPONENT_FINISHED_GAME);
 						}
 				} else {
 						Debug.LogWarning ("Client is null!");
@@ -168,7 +168,7 @@ public class UNetManager : NetworkManager
 						networkState = SWNetworkState.connectingToServer;
 						NetworkClient newClient = StartClient ();
 						if (newClient != null) {
-								newClient.RegisterHandler (MsgType.Error, OnStartLANCLient_ClientError);
+								newClient.RegisterHandler (MsgType.Error, OnStartLANClient_ClientError);
 								RegisterRPCHandlers (newClient);
 						} else {
 								SWDebug.LogError ("client is null!");
@@ -178,7 +178,7 @@ public class UNetManager : NetworkManager
 				}
 		}
 
-		void OnStartLANCLient_ClientError (NetworkMessage netMsg)
+		void OnStartLANClient_ClientError (NetworkMessage netMsg)
 		{
 				SWDebug.Log ("OnStartLANCLient_ClientError:" + netMsg.msgType);
 				if (networkState == SWNetworkState.connectingToServer) {
@@ -332,10 +332,10 @@ public class UNetManager : NetworkManager
 		public void RPC_SendPlayer_1_PlacedShips ()
 		{
 				if (isServer) {
-						NetworkServer.SendToAll (500, 
+						NetworkServer.SendToAll (SWMsgType.MSG_PLAYER_1_PLACED_SHIPS, 
 							NullMessage.nullMessage);
 				} else {
-						client.Send (500, 
+						client.Send (SWMsgType.MSG_PLAYER_1_PLACED_SHIPS, 
 							NullMessage.nullMessage);
 				}
 		}
@@ -343,10 +343,10 @@ public class UNetManager : NetworkManager
 		public void RPC_SendPlayer_2_PlacedShips ()
 		{
 				if (isServer) {
-						NetworkServer.SendToAll (501, 
+						NetworkServer.SendToAll (SWMsgType.MSG_PLAYER_2_PLACED_SHIPS, 
 							NullMessage.nullMessage);
 				} else {
-						client.Send (501, 
+						client.Send (SWMsgType.MSG_PLAYER_2_PLACED_SHIPS, 
 							NullMessage.nullMessage);
 				}
 		}
@@ -368,10 +368,10 @@ public class UNetManager : NetworkManager
 				data.gamePoints = gamePoints;
 				data.receiverConnectionId = opponentConnectionId;
 				if (isServer) {
-						NetworkServer.SendToAll (502, 
+						NetworkServer.SendToAll (SWMsgType.MSG_SEND_PLAYERDATA, 
 							data);
 				} else {
-						client.Send (502, 
+						client.Send (SWMsgType.MSG_SEND_PLAYERDATA, 
 							data);
 				}
 		}
@@ -383,10 +383,10 @@ public class UNetManager : NetworkManager
 				data.shipRotation = shipRotation;
 				data.shipId = shipId;
 				if (isServer) {
-						NetworkServer.SendToAll (503, 
+						NetworkServer.SendToAll (SWMsgType.MSG_SET_SHIPPOSITION, 
 							data);
 				} else {
-						client.Send (503, 
+						client.Send (SWMsgType.MSG_SET_SHIPPOSITION, 
 							data);
 				}
 		}
@@ -398,10 +398,10 @@ public class UNetManager : NetworkManager
 				data.yPos = yPos;
 				data.index = index;
 				if (isServer) {
-						NetworkServer.SendToAll (504, 
+						NetworkServer.SendToAll (SWMsgType.MSG_SHOOT_AT_TILE, 
 							data);
 				} else {
-						client.Send (504, 
+						client.Send (SWMsgType.MSG_SHOOT_AT_TILE, 
 							data);
 				}
 		}
@@ -412,10 +412,10 @@ public class UNetManager : NetworkManager
 						return;
 				}
 				if (isServer) {
-						NetworkServer.SendToAll (510, 
+						NetworkServer.SendToAll (SWMsgType.MSG_OPPONENT_FINISHED_GAME, 
 							NullMessage.nullMessage);
 				} else {
-						client.Send (510, 
+						client.Send (SWMsgType.MSG_OPPONENT_FINISHED_GAME, 
 							NullMessage.nullMessage);
 				}
 		}
@@ -435,24 +435,21 @@ public class UNetManager : NetworkManager
 
 		public void OnRPC_PlayerDataReceived (NetworkMessage netMsg)
 		{
-				PlayerDataMessage msg = new PlayerDataMessage ();
-				msg = netMsg.ReadMessage<PlayerDataMessage> ();
+				PlayerDataMessage msg = netMsg.ReadMessage<PlayerDataMessage> ();
 				SWDebug.Log ("Received PlayerData! Receiver Id " + msg.receiverConnectionId);
 				swNetworkManager.RPC_receivedOpponentsData (msg.country, msg.profileName, msg.gamesWon, msg.gamesLost, msg.level, msg.gamePoints);
 		}
 
 		public void OnRPC_ShipPositionDataReceived (NetworkMessage netMsg)
 		{
-				ShipPositionDataMessage msg = new ShipPositionDataMessage ();
-				msg = netMsg.ReadMessage<ShipPositionDataMessage> ();
+				ShipPositionDataMessage msg = netMsg.ReadMessage<ShipPositionDataMessage> ();
 				SWDebug.Log ("Shop Pos Data received:" + msg.shipPosition);
 				swNetworkManager.RPC_SetShipPosition (msg.shipPosition, msg.shipRotation, msg.shipId);
 		}
 
 		public void OnRPC_ShotReceived (NetworkMessage netMsg)
 		{
-				ShootMessage msg = new ShootMessage ();
-				msg = netMsg.ReadMessage<ShootMessage> ();
+				ShootMessage msg = netMsg.ReadMessage<ShootMessage> ();
 				SWDebug.Log ("Opponent shot at:" + msg.xPos + " / " + msg.yPos);
 				swNetworkManager.RPC_networkPlayerShotAtTile (msg.xPos, msg.yPos, msg.index);
 		}
