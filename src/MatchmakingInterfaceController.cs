@@ -115,20 +115,20 @@ public class MatchmakingInterfaceController : MonoBehaviour
 	{
 		get
 		{
-			int num = 0;
+			int mask = 0;
 			if (enableFleetBattleMatchmaking)
 			{
-				num |= 1;
+				mask |= 1;
 			}
 			if (enableAirBattleMatchmaking)
 			{
-				num |= 2;
+				mask |= 2;
 			}
 			if (enableSpaceBattleMatchmaking)
 			{
-				num |= 4;
+				mask |= 4;
 			}
-			return num;
+			return mask;
 		}
 	}
 
@@ -137,11 +137,11 @@ public class MatchmakingInterfaceController : MonoBehaviour
 	private void Awake()
 	{
 		onscreenPosition = base.transform.localPosition;
-		tk2dCamera component = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<tk2dCamera>();
+		tk2dCamera cam = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<tk2dCamera>();
 		// Hidden position is one screen height above the onscreen spot. The parked position is a
 		// further two screen widths to the right.
-		offscreenPosition = base.transform.localPosition + component.ScreenExtents.height * Vector3.up;
-		finalDontYouEverGetInMyWayAgainPosition = offscreenPosition + component.ScreenExtents.width * 2f * Vector3.right;
+		offscreenPosition = base.transform.localPosition + cam.ScreenExtents.height * Vector3.up;
+		finalDontYouEverGetInMyWayAgainPosition = offscreenPosition + cam.ScreenExtents.width * 2f * Vector3.right;
 		base.transform.localPosition = finalDontYouEverGetInMyWayAgainPosition;
 	}
 

@@ -74,43 +74,43 @@ public class MatchmakingSeriesController : MonoBehaviour
 	/// </summary>
 	private void buttonDownload()
 	{
-		string text = null;
+		string url = null;
 		if (series == PlayerGameSeries.FleetBattle)
 		{
 			if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 			{
-				text = "amzn://apps/android?p=de.nordero.fleetbattle";
+				url = "amzn://apps/android?p=de.nordero.fleetbattle";
 			}
 			else
 			{
-				text = "https://play.google.com/store/apps/details?id=de.prinoro.fleetbattle";
+				url = "https://play.google.com/store/apps/details?id=de.prinoro.fleetbattle";
 			}
 		}
 		else if (series == PlayerGameSeries.AirBattle)
 		{
 			if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 			{
-				text = "amzn://apps/android?p=de.nordero.airbattle";
+				url = "amzn://apps/android?p=de.nordero.airbattle";
 			}
 			else
 			{
-				text = "https://play.google.com/store/apps/details?id=de.nordero.airbattle";
+				url = "https://play.google.com/store/apps/details?id=de.nordero.airbattle";
 			}
 		}
 		else if (series == PlayerGameSeries.SpaceBattle)
 		{
 			if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 			{
-				text = "amzn://apps/android?p=de.nordero.spacebattle";
+				url = "amzn://apps/android?p=de.nordero.spacebattle";
 			}
 			else
 			{
-				text = "https://play.google.com/store/apps/details?id=de.nordero.spacebattle";
+				url = "https://play.google.com/store/apps/details?id=de.nordero.spacebattle";
 			}
 		}
-		if (text != null)
+		if (url != null)
 		{
-			Application.OpenURL(text);
+			Application.OpenURL(url);
 		}
 	}
 }
