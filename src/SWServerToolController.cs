@@ -122,14 +122,14 @@ public class SWServerToolController : TNBehaviour {
 		for (int i = 0; i < count; ++i)
 		{
 			TNet.Player player		= new TNet.Player();
-			int 	tcpPort			= reader.ReadInt32();
+			int 	playerId		= reader.ReadInt32();
 			string 	syncName		= reader.ReadString();
 			TNet.List<string> list  = (TNet.List<string>)TNet.Serialization.ReadObject(reader);
 			if(list == null) {
-				Debug.Log ("Name:"+syncName+" ID:"+tcpPort+" Aliases: no");
+				Debug.Log ("Name:"+syncName+" ID:"+playerId+" Aliases: no");
 			}else{
 				player.aliases = list;
-				Debug.Log ("Name:"+syncName+" ID:"+tcpPort+" Aliases:"+list[0]);
+				Debug.Log ("Name:"+syncName+" ID:"+playerId+" Aliases:"+list[0]);
 			}
 			// A flag says whether serialized player data follows. It is only read when the flag is
 			// set, which keeps the stream aligned for the next player.
