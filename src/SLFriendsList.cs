@@ -493,7 +493,7 @@ public class SLFriendsList : MonoBehaviour {
 		foreach(TNet.Player pl in validPlayers){
 			Dictionary<string,object> friendData=SWGM.FriendList.GetFriendData(pl);
 				if(friendData!=null){
-					GameObject item = (GameObject)Instantiate (templateButton);
+					GameObject item = Instantiate (templateButton);
 						item.name = "entry_" + i;
 
 						item.transform.parent = templateButton.transform.parent;
@@ -546,7 +546,7 @@ public class SLFriendsList : MonoBehaviour {
 			}
 			templateButton.SetActive (true);
 
-			GameObject newLE = (GameObject)Instantiate (templateButton);
+			GameObject newLE = Instantiate (templateButton);
 			newLE.name = "temporary entry";
 
 			newLE.transform.parent = templateButton.transform.parent;
