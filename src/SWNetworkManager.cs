@@ -119,29 +119,29 @@ public class SWNetworkManager : TNBehaviour {
                 {
                     onBluetoothAdapterDisabled();
                 };
-                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ConnectedToServer += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice obj) =>
+                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ConnectedToServer += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice device) =>
                 {
-                    onBluetoothConnectedToServer(obj);
+                    onBluetoothConnectedToServer(device);
                 };
-                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ConnectionToServerFailed += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice obj) =>
+                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ConnectionToServerFailed += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice device) =>
                 {
-                    onBluetoothConnectToServerFailed(obj);
+                    onBluetoothConnectToServerFailed(device);
                 };
-                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.DisconnectedFromServer += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice obj) =>
+                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.DisconnectedFromServer += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice device) =>
                 {
-                    onBluetoothDisconnectedFromServer(obj);
+                    onBluetoothDisconnectedFromServer(device);
                 };
-                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ClientConnected += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice obj) =>
+                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ClientConnected += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice device) =>
                 {
-                    onBluetoothClientConnected(obj);
+                    onBluetoothClientConnected(device);
                 };
-                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ClientDisconnected += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice obj) =>
+                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.ClientDisconnected += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice device) =>
                 {
-                    onBluetoothClientDisconnected(obj);
+                    onBluetoothClientDisconnected(device);
                 };
-                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.DevicePicked += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice obj) =>
+                LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.DevicePicked += (LostPolygon.AndroidBluetoothMultiplayer.BluetoothDevice device) =>
                 {
-                    onBluetoothDevicePicked(obj);
+                    onBluetoothDevicePicked(device);
                 };
                 LostPolygon.AndroidBluetoothMultiplayer.AndroidBluetoothMultiplayer.DiscoveryFinished += () =>
                 {
