@@ -118,21 +118,21 @@ public class MatchmakingInterfaceController : MonoBehaviour
 			int mask = 0;
 			if (enableFleetBattleMatchmaking)
 			{
-				mask |= 1;
+				mask |= (int)PlayerGameSeries.FleetBattle;
 			}
 			if (enableAirBattleMatchmaking)
 			{
-				mask |= 2;
+				mask |= (int)PlayerGameSeries.AirBattle;
 			}
 			if (enableSpaceBattleMatchmaking)
 			{
-				mask |= 4;
+				mask |= (int)PlayerGameSeries.SpaceBattle;
 			}
 			return mask;
 		}
 	}
 
-	public static int thisSeries => 1;
+	public static int thisSeries => (int)PlayerGameSeries.FleetBattle;
 
 	private void Awake()
 	{

@@ -657,13 +657,13 @@ public class SLFriendsList : MonoBehaviour {
 			// status text to y 4. 1 and a missing value hide the series icon.
 			int gameSeries=pl.dataNode.GetChild<int>("series",-1);
 			if(gameSeries>=0){
-				if(gameSeries==1){
+				if(gameSeries==(int)PlayerGameSeries.FleetBattle){
 					gotOnlineInfo=true; //location stuff was removed.
 				} else {
-					if(gameSeries==2){
+					if(gameSeries==(int)PlayerGameSeries.AirBattle){
 						entryPlayer.textSeries.text="AB";
 						entryPlayer.spriteSeries.SetSprite("iconAirBattle");
-					} else if(gameSeries==4){
+					} else if(gameSeries==(int)PlayerGameSeries.SpaceBattle){
 						entryPlayer.textSeries.text="SB";
 						entryPlayer.spriteSeries.SetSprite("iconSpaceBattle");
 					}

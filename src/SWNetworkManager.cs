@@ -1326,7 +1326,7 @@ public class SWNetworkManager : TNBehaviour {
             TNManager.playerDataNode.SetChild("platform", 2);
         }
 
-        TNManager.playerDataNode.SetChild("series", 1);
+        TNManager.playerDataNode.SetChild("series", (int)PlayerGameSeries.FleetBattle);
 
         TNManager.SyncPlayerData();
 
@@ -1791,7 +1791,7 @@ public class SWNetworkManager : TNBehaviour {
         data.Add("dnTLost", SWGM.shared.sgGamesLost);
         data.Add("dnLevel", SWGM.shared.sgLevel);
         data.Add("dnPoints", SWGM.shared.sgGamePoints);
-        data.Add("dnSeries", 1);
+        data.Add("dnSeries", (int)PlayerGameSeries.FleetBattle);
 
         return data;
 
