@@ -49,10 +49,10 @@ public class AdManager : MonoBehaviour, IBannerAdListener, IInterstitialAdListen
         // Amazon builds drop the AdMob component.
         if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
         {
-            AdMobPlugin action = GetComponent<AdMobPlugin>();
-            if (action != null)
+            AdMobPlugin adMob = GetComponent<AdMobPlugin>();
+            if (adMob != null)
             {
-                Destroy(action);
+                Destroy(adMob);
             }
         }
     }
