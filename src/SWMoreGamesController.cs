@@ -159,10 +159,10 @@ public class SWMoreGamesController : MonoBehaviour {
 		DontDestroyOnLoad(this);
 
 		if (camAnchor == null) {
-			tk2dCamera camFontEnd	= GameObject.FindObjectOfType<tk2dCamera>();
+			tk2dCamera camFrontEnd	= GameObject.FindObjectOfType<tk2dCamera>();
 			camAnchor 				= GetComponent<tk2dCameraAnchor>();
 			if(camAnchor != null) {
-				camAnchor.AnchorCamera		= camFontEnd.ScreenCamera;
+				camAnchor.AnchorCamera		= camFrontEnd.ScreenCamera;
 			}
 		}
 		anchorOffset 				= camAnchor.AnchorOffsetPixels;
@@ -186,9 +186,9 @@ public class SWMoreGamesController : MonoBehaviour {
 			SWDebug.LogError("No game object found with name:"+popParentName);
 		}
 
-		tk2dCamera camFontEnd	= GameObject.FindObjectOfType<tk2dCamera>();
-		if (camFontEnd != null && camAnchor != null) {
-			camAnchor.AnchorCamera = camFontEnd.ScreenCamera;
+		tk2dCamera camFrontEnd	= GameObject.FindObjectOfType<tk2dCamera>();
+		if (camFrontEnd != null && camAnchor != null) {
+			camAnchor.AnchorCamera = camFrontEnd.ScreenCamera;
 		}
 	}
 	

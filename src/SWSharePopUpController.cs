@@ -14,17 +14,17 @@ public class SWSharePopUpController : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		tk2dCamera camFontEnd = GameObject.FindObjectOfType<tk2dCamera>();
-		background.dimensions = camFontEnd.ScreenExtents.size;
+		tk2dCamera camFrontEnd = GameObject.FindObjectOfType<tk2dCamera>();
+		background.dimensions = camFrontEnd.ScreenExtents.size;
 		transform.localPosition = new Vector3 (0, 0, -100f);
 
 
-		goCloseButton.transform.localPosition = new Vector3 (0f, -0.4f * camFontEnd.ScreenExtents.height, -1f);
+		goCloseButton.transform.localPosition = new Vector3 (0f, -0.4f * camFrontEnd.ScreenExtents.height, -1f);
 		if (textCount != null) {
 			textCount.transform.localPosition = goCloseButton.transform.localPosition;
 			textCount.text = string.Empty + delayButton;
 		}
-		textTop.transform.localPosition = new Vector3 (0f, 0.35f * camFontEnd.ScreenExtents.height, -0.1f);
+		textTop.transform.localPosition = new Vector3 (0f, 0.35f * camFrontEnd.ScreenExtents.height, -0.1f);
 	}
 	
 	// Update is called once per frame
