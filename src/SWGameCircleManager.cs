@@ -35,21 +35,21 @@ public class SWGameCircleManager : MonoBehaviour
     void Start ()
     {
         // The supplied callback will always be invoked after the service is ready.
-        AGSPlayerClient.RequestLocalPlayerCompleted += (AGSRequestPlayerResponse obj) =>  {
+        AGSPlayerClient.RequestLocalPlayerCompleted += (AGSRequestPlayerResponse response) =>  {
             // A failed request, e.g. sign-in refused, has no player and logs nobody in.
-            if(obj.IsError()) {
+            if(response.IsError()) {
                 return;
             }
-            SWDebug.Log("Player request completeted:"+obj.player.alias + " ID:"+obj.player.playerId);
+            SWDebug.Log("Player request completeted:"+response.player.alias + " ID:"+response.player.playerId);
 
             // A profile name the player already has is kept; the alias only fills an empty one.
             if(String.IsNullOrEmpty(SWGM.shared.sgProfileName)) {
                 // Update player name
-                SWGM.shared.SetPlayerName(obj.player.alias);
+                SWGM.shared.SetPlayerName(response.player.alias);
             }
 
             // NOTE: We should not trust this values from the client side e.g. updating scores. Use this for alias, portraits.
-            SWGM.PrimarySocialId = "amz_" + obj.player.playerId; // for Amazon
+            SWGM.PrimarySocialId = "amz_" + response.player.playerId; // for Amazon
             CloudManager.OnSocialPlatformLoggedIn(SWGM.PrimarySocialId);
         };
 
