@@ -28,8 +28,7 @@ public enum MenuType { }
 public enum SWNetworkState { none, startingServer, searchingServer, connectingToServer, connectionRunning }
 
 /// <summary>
-/// The "ostate" int in a TNet player's data: 0 free, 1 playing (SWNetworkManager writes these
-/// two as numbers).
+/// The "ostate" int in a TNet player's data: 0 free, 1 playing.
 /// </summary>
 public enum PlayerOnlineState { onOverviewScreen = 0, inGame = 1, inviting = 2, offline = 3 }
 
