@@ -304,7 +304,7 @@ public class SWNetworkManager : TNBehaviour {
     public void handleOpponentDisconnected()
     {
 
-        string s = null;
+        string message = null;
         // mainSceneController is dereferenced without a null check, so this path assumes the main
         // scene is loaded.
         if (mainSceneController.IsOpponentDisconnectedAndAITakesControl)
@@ -321,7 +321,7 @@ public class SWNetworkManager : TNBehaviour {
                 DisconnectOnlineGame();
             }
 
-            s = Lang.GetText(SWGM.shared.defaultLocDict, "Your opponent disconnected!", "Your opponent disconnected!");
+            message = Lang.GetText(SWGM.shared.defaultLocDict, "Your opponent disconnected!", "Your opponent disconnected!");
         }
        
         string command = "OnReceivedDisconnectedFromServer";
@@ -337,7 +337,7 @@ public class SWNetworkManager : TNBehaviour {
                 // The dialog calls this method name on the object named "SWNetworkManager", so
                 // both strings must match the method and the GameObject name.
                 string[] buttonInfo = new string[] { Lang.GetText(SWGM.shared.defaultLocDict, "OK", "OK"), command, "SWNetworkManager" };
-                SWGM.shared.androidDialog.ShowNativeDialog(s, buttonInfo);
+                SWGM.shared.androidDialog.ShowNativeDialog(message, buttonInfo);
 
                 if (mainSceneController != null)
                 {
@@ -356,7 +356,7 @@ public class SWNetworkManager : TNBehaviour {
     void handleDisconnectFromServer(NetworkDisconnection disco)
     {
         SWDebug.Log("Alert:" + this.alertShown + " mainSceneController:" + mainSceneController);
-        string s = null;
+        string message = null;
         bool skipMessageBecauseAIisControllingNow = false;
         
 
@@ -364,7 +364,7 @@ public class SWNetworkManager : TNBehaviour {
         // taken over ends the match silently through OnOpponentDisconnected.
         if (disco == NetworkDisconnection.LostConnection)
         {
-            s = Lang.GetText(SWGM.shared.defaultLocDict, "Lost connection!", "Lost connection!");
+            message = Lang.GetText(SWGM.shared.defaultLocDict, "Lost connection!", "Lost connection!");
         }
         else
         {
@@ -376,7 +376,7 @@ public class SWNetworkManager : TNBehaviour {
             }
 
 
-            s = Lang.GetText(SWGM.shared.defaultLocDict, "Your opponent disconnected!", "Your opponent disconnected!");
+            message = Lang.GetText(SWGM.shared.defaultLocDict, "Your opponent disconnected!", "Your opponent disconnected!");
             if (skipMessageBecauseAIisControllingNow)
             {
                 opponentQuitGame = true;
@@ -399,7 +399,7 @@ public class SWNetworkManager : TNBehaviour {
                     string command = skipMessageBecauseAIisControllingNow ? "OnOpponentDisconnected" : "OnReceivedDisconnectedFromServer";
                     string[] buttonInfo = new string[] { Lang.GetText(SWGM.shared.defaultLocDict, "OK", "OK"), command, "SWNetworkManager" };
 
-                    SWGM.shared.androidDialog.ShowNativeDialog(s, buttonInfo);
+                    SWGM.shared.androidDialog.ShowNativeDialog(message, buttonInfo);
 
                     // if opponent disconnected while AI is controlling, don't show the error message
                     if (mainSceneController != null && !skipMessageBecauseAIisControllingNow)
@@ -907,12 +907,12 @@ public class SWNetworkManager : TNBehaviour {
     public void UNet_HandleDisconnectFromServer(NetworkDisconnection disco)
     {
         SWDebug.Log("Alert:" + this.alertShown + " mainSceneController:" + mainSceneController);
-        string s = null;
+        string message = null;
         bool skipMessageBecauseAIisControllingNow = false;
 
         if (disco == NetworkDisconnection.LostConnection)
         {
-            s = Lang.GetText(SWGM.shared.defaultLocDict, "Lost connection!", "Lost connection!");
+            message = Lang.GetText(SWGM.shared.defaultLocDict, "Lost connection!", "Lost connection!");
         }
         else
         {
@@ -922,7 +922,7 @@ public class SWNetworkManager : TNBehaviour {
             }
 
 
-            s = Lang.GetText(SWGM.shared.defaultLocDict, "Your opponent disconnected!", "Your opponent disconnected!");
+            message = Lang.GetText(SWGM.shared.defaultLocDict, "Your opponent disconnected!", "Your opponent disconnected!");
             if (skipMessageBecauseAIisControllingNow)
             {
                 OnOpponentDisconnected();
@@ -941,7 +941,7 @@ public class SWNetworkManager : TNBehaviour {
                     string command = skipMessageBecauseAIisControllingNow ? "OnOpponentDisconnected" : "OnReceivedDisconnectedFromServer";
                     string[] buttonInfo = new string[] { Lang.GetText(SWGM.shared.defaultLocDict, "OK", "OK"), command, "SWNetworkManager" };
 
-                    SWGM.shared.androidDialog.ShowNativeDialog(s, buttonInfo);
+                    SWGM.shared.androidDialog.ShowNativeDialog(message, buttonInfo);
 
                     // if opponent disconnected while AI is controlling, don't show the error message
                     if (mainSceneController != null && !skipMessageBecauseAIisControllingNow)
