@@ -1859,12 +1859,12 @@ public class SWNetworkManager : TNBehaviour {
     /// </summary>
     public static Player ConvertPlayerData(Dictionary<string, object> playerData)
     {
-        Player data = new Player();
-        data.name = SWHelper.SafeStringCast(playerData["name"]);
+        Player player = new Player();
+        player.name = SWHelper.SafeStringCast(playerData["name"]);
 
         if (playerData.ContainsKey("id"))
         {
-            data.id = SWHelper.SafeIntCast(playerData["id"]);
+            player.id = SWHelper.SafeIntCast(playerData["id"]);
         }
 
         if (playerData.ContainsKey("aliases"))
@@ -1876,71 +1876,71 @@ public class SWNetworkManager : TNBehaviour {
             {
                 aliases.Add(alias);
             }
-            data.aliases = aliases;
+            player.aliases = aliases;
         }
         else
         {
             Debug.Log("No aliases!");
         }
 
-        if (data.data == null)
+        if (player.data == null)
         {
-            data.data = new TNet.DataNode();
+            player.data = new TNet.DataNode();
         }
 
         if (playerData.ContainsKey("dnCountry"))
         {
-            data.dataNode.SetChild("country", SWHelper.SafeStringCast(playerData["dnCountry"]));
+            player.dataNode.SetChild("country", SWHelper.SafeStringCast(playerData["dnCountry"]));
         }
 
         if (playerData.ContainsKey("dnOstate"))
         {
-            data.dataNode.SetChild("ostate", SWHelper.SafeIntCast(playerData["dnOstate"]));
+            player.dataNode.SetChild("ostate", SWHelper.SafeIntCast(playerData["dnOstate"]));
         }
 
         if (playerData.ContainsKey("dnInviteId"))
         {
-            data.dataNode.SetChild("inviteId", SWHelper.SafeIntCast(playerData["dnInviteId"]));
+            player.dataNode.SetChild("inviteId", SWHelper.SafeIntCast(playerData["dnInviteId"]));
         }
 
         if (playerData.ContainsKey("dnNetv"))
         {
-            data.dataNode.SetChild("netv", SWHelper.SafeIntCast(playerData["dnNetv"]));
+            player.dataNode.SetChild("netv", SWHelper.SafeIntCast(playerData["dnNetv"]));
         }
 
         if (playerData.ContainsKey("dnSeries"))
         {
-            data.dataNode.SetChild("series", SWHelper.SafeIntCast(playerData["dnSeries"]));
+            player.dataNode.SetChild("series", SWHelper.SafeIntCast(playerData["dnSeries"]));
         }
 
         // Only the presence of the key matters; its value is never read, because the sender writes
         // the key only when chat is on.
         if (playerData.ContainsKey("dnChat"))
         {
-            data.dataNode.SetChild("chat", true);
+            player.dataNode.SetChild("chat", true);
         }
 
         if (playerData.ContainsKey("dnTWon"))
         {
-            data.dataNode.SetChild("tWon", SWHelper.SafeIntCast(playerData["dnTWon"]));
+            player.dataNode.SetChild("tWon", SWHelper.SafeIntCast(playerData["dnTWon"]));
         }
 
         if (playerData.ContainsKey("dnTLost"))
         {
-            data.dataNode.SetChild("tLost", SWHelper.SafeIntCast(playerData["dnTLost"]));
+            player.dataNode.SetChild("tLost", SWHelper.SafeIntCast(playerData["dnTLost"]));
         }
 
         if (playerData.ContainsKey("dnLevel"))
         {
-            data.dataNode.SetChild("level", SWHelper.SafeIntCast(playerData["dnLevel"]));
+            player.dataNode.SetChild("level", SWHelper.SafeIntCast(playerData["dnLevel"]));
         }
 
         if (playerData.ContainsKey("dnPoints"))
         {
-            data.dataNode.SetChild("points", SWHelper.SafeIntCast(playerData["dnPoints"]));
+            player.dataNode.SetChild("points", SWHelper.SafeIntCast(playerData["dnPoints"]));
         }
 
-        return data;
+        return player;
     }
 
     /// <summary>
