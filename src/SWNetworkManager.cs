@@ -2025,8 +2025,8 @@ public class SWNetworkManager : TNBehaviour {
             Player p = new Player();
             p.id = reader.ReadInt32();
             p.name = reader.ReadString();
-            TNet.List<string> list = (TNet.List<string>)Serialization.ReadObject(reader);
-            if (list != null) p.aliases = list;
+            TNet.List<string> aliases = (TNet.List<string>)Serialization.ReadObject(reader);
+            if (aliases != null) p.aliases = aliases;
             if (reader.ReadBoolean()) p.data = DataNode.Read((byte[])Serialization.ReadObject(reader));
             players.Add(p);
         }
@@ -2052,8 +2052,8 @@ public class SWNetworkManager : TNBehaviour {
             Player player = new Player();
             player.id = reader.ReadInt32();
             player.name = reader.ReadString();
-            TNet.List<string> list = (TNet.List<string>)Serialization.ReadObject(reader);
-            if (list != null) player.aliases = list;
+            TNet.List<string> aliases = (TNet.List<string>)Serialization.ReadObject(reader);
+            if (aliases != null) player.aliases = aliases;
             if (reader.ReadBoolean()) player.data = DataNode.Read((byte[])Serialization.ReadObject(reader));
             if (callbackGetPlayerByAlias != null)
             {
