@@ -1147,12 +1147,12 @@ public class SWNetworkManager : TNBehaviour {
         TNet.UdpProtocol.useMulticasting = false;
         TNet_createUDPLobbyClient(); // the LobbyClient will ask the server what games are running
         TNManager.StartUDP(port);
-        GameObject fe = (GameObject)Instantiate(Resources.Load("Prefabs/SLSelectNetworkGame"), Vector3.zero, Quaternion.identity);
+        GameObject window = (GameObject)Instantiate(Resources.Load("Prefabs/SLSelectNetworkGame"), Vector3.zero, Quaternion.identity);
         GameObject anchor = GameObject.Find("AnchorTop");
         // Requires an object named "AnchorTop" in the scene. GameObject.Find returns null
         // otherwise and the parent assignment throws.
-        fe.transform.parent = anchor.transform;
-        fe.transform.localPosition = new Vector3(-140, -60, -30);
+        window.transform.parent = anchor.transform;
+        window.transform.localPosition = new Vector3(-140, -60, -30);
 
     }
 
