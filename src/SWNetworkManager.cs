@@ -1103,7 +1103,6 @@ public class SWNetworkManager : TNBehaviour {
     {
         SWDebug.Log("TNET: Start LocalServer");
         TNet.UdpProtocol.useMulticasting = false;
-        string localIP = LocalIp;
         // UnityEngine.Random.Range with int arguments excludes the upper bound. For example, with
         // LocalLobbyPort 5000 the port is drawn from 5001 to 39999.
         int port = UnityEngine.Random.Range(SWProjectSettings.LocalLobbyPort + 1, 40000);
@@ -1118,7 +1117,7 @@ public class SWNetworkManager : TNBehaviour {
         TNServerInstance.serverName = SWGM.shared.sgProfileName + "'s Fleet Battle Game";
         TNServerInstance.Start(serverPort, port, SWProjectSettings.LocalLobbyPort, localServerFileName, TNServerInstance.Type.Udp, true);
 
-        TNManager.Connect(localIP); // connect to local server
+        TNManager.Connect(LocalIp); // connect to local server
         // Marks this client as the server owner so OnNetworkDisconnect stops the server.
         hasCreatedServer = true;
     }
@@ -1143,10 +1142,9 @@ public class SWNetworkManager : TNBehaviour {
     public void TNet_ShowLocalServerList()
     {
         isCreateChannel = false;
-        int port = searchLocalServerPort;
         TNet.UdpProtocol.useMulticasting = false;
         TNet_createUDPLobbyClient(); // the LobbyClient will ask the server what games are running
-        TNManager.StartUDP(port);
+        TNManager.StartUDP(searchLocalServerPort);
         GameObject window = (GameObject)Instantiate(Resources.Load("Prefabs/SLSelectNetworkGame"), Vector3.zero, Quaternion.identity);
         GameObject anchor = GameObject.Find("AnchorTop");
         // Requires an object named "AnchorTop" in the scene. GameObject.Find returns null
