@@ -2193,10 +2193,10 @@ public class SWNetworkManager : TNBehaviour {
         SWDebug.Log("Check for autoloss");
 
         // The keys are deleted and saved before the loss is added, so one stored marker counts at
-        // most once. If "oppSeries" is missing, the series falls back to the enum value for 0.
+        // most once. If "oppSeries" is missing, the series falls back to None.
         if (PlayerPrefs.HasKey("lonlgam"))
         {
-            PlayerGameSeries oppSeries = (PlayerGameSeries)PlayerPrefs.GetInt("oppSeries", 0);
+            PlayerGameSeries oppSeries = (PlayerGameSeries)PlayerPrefs.GetInt("oppSeries", (int)PlayerGameSeries.None);
             //remove key
             PlayerPrefs.DeleteKey("lonlgam");
             PlayerPrefs.DeleteKey("oppSeries");
