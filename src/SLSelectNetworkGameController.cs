@@ -97,21 +97,21 @@ public class SLSelectNetworkGameController : MonoBehaviour
     {
         // The last FSM named FSM_StartMenu on SceneController receives the scene-change event.
         StartSceneController controller = GameObject.Find("SceneController").GetComponent<StartSceneController>();
-        PlayMakerFSM[] StartMenu = controller.GetComponents<PlayMakerFSM>();
+        PlayMakerFSM[] fsms = controller.GetComponents<PlayMakerFSM>();
 
-        PlayMakerFSM Menu = null;
+        PlayMakerFSM startMenuFsm = null;
 
-        foreach (var m in StartMenu)
+        foreach (var m in fsms)
         {
             if (m.FsmName == "FSM_StartMenu")
             {
-                Menu = m;
+                startMenuFsm = m;
             }
         }
 
 
         // Change Scene
-        Menu.Fsm.Event("Connect Game");
+        startMenuFsm.Fsm.Event("Connect Game");
 
         // Button names hold the entry's index in serverList, the snapshot taken by DrawServerList,
         // not its position in listGames.
