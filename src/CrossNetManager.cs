@@ -67,21 +67,21 @@ public class CrossNetManager : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		GameObject b = GameObject.Find("ButtonOnlineMultiplayer");
+		GameObject buttonObject = GameObject.Find("ButtonOnlineMultiplayer");
 
-		if(b != null)
+		if(buttonObject != null)
 		{
-			buttonStartOnlineGame = b.GetComponent<ActivatableButton>();
+			buttonStartOnlineGame = buttonObject.GetComponent<ActivatableButton>();
 
 			if(buttonStartOnlineGame == null)
 			{
-				buttonStartOnlineGame = b.GetComponentInChildren<ActivatableButton>(); // fallback (not 100% save)
+				buttonStartOnlineGame = buttonObject.GetComponentInChildren<ActivatableButton>(); // fallback (not 100% save)
 			}
 			
 			
 			if(buttonStartOnlineGame == null)
 			{
-				Debug.Log("There's no ActivatableButton component on/in " + b.name);
+				Debug.Log("There's no ActivatableButton component on/in " + buttonObject.name);
 			}
 		}
 		else
