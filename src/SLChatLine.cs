@@ -211,9 +211,9 @@ public class SLChatLine : MonoBehaviour
             // Reselecting the same item only reapplies its highlight.
             if (selectedListElement != sender)
             {
-                DefaultListEntry curchatLine = selectedListElement.GetComponent <DefaultListEntry>();
-                curchatLine.background.gameObject.SetActive(false);
-                curchatLine.imageIcon.SetSprite("hitpoint_circle");
+                DefaultListEntry curChatLine = selectedListElement.GetComponent <DefaultListEntry>();
+                curChatLine.background.gameObject.SetActive(false);
+                curChatLine.imageIcon.SetSprite("hitpoint_circle");
             }
         }
 
