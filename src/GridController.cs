@@ -312,13 +312,13 @@ public class GridController : MonoBehaviour
         float tilePos_X = gridBounds.x + xPos * gridTileSize + gridTileSize * 0.5f;
         float tilePos_Y = gridBounds.y - yPos * gridTileSize - gridTileSize * 0.5f;
 
-        GameObject gameObject = (GameObject)Instantiate(Resources.Load("Prefabs/Hit"));
-        gameObject.transform.parent = this.transform;
-        gameObject.transform.position = new Vector3(tilePos_X, tilePos_Y, gameObject.transform.position.z);
-        gameObject.transform.localScale = new Vector3(1f, 1f, 0);
+        GameObject hitMarker = (GameObject)Instantiate(Resources.Load("Prefabs/Hit"));
+        hitMarker.transform.parent = this.transform;
+        hitMarker.transform.position = new Vector3(tilePos_X, tilePos_Y, hitMarker.transform.position.z);
+        hitMarker.transform.localScale = new Vector3(1f, 1f, 0);
         // tile.ship must be set, because the marker is recorded on that ship's hit list.
-        tile.ship.listHitPoints.Add(gameObject);
-        return gameObject;
+        tile.ship.listHitPoints.Add(hitMarker);
+        return hitMarker;
     }
 
     public Vector3 GetGridTilePosition(GridTile tile)
@@ -340,10 +340,10 @@ public class GridController : MonoBehaviour
         float tilePos_X = gridBounds.x + xPos * gridTileSize + gridTileSize * 0.5f;
         float tilePos_Y = gridBounds.y - yPos * gridTileSize - gridTileSize * 0.5f;
 
-        GameObject gameObject = (GameObject)Instantiate(Resources.Load("Prefabs/Miss"));
-        gameObject.transform.parent = this.transform;
-        gameObject.transform.position = new Vector3(tilePos_X, tilePos_Y, gameObject.transform.position.z);
-        gameObject.transform.localScale = new Vector3(1f, 1f, 0);
+        GameObject missMarker = (GameObject)Instantiate(Resources.Load("Prefabs/Miss"));
+        missMarker.transform.parent = this.transform;
+        missMarker.transform.position = new Vector3(tilePos_X, tilePos_Y, missMarker.transform.position.z);
+        missMarker.transform.localScale = new Vector3(1f, 1f, 0);
     }
 
     public void ShowGrid(bool show)
