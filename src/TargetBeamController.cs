@@ -124,29 +124,29 @@ public class TargetBeamController : MonoBehaviour {
 			}
 		}
 		
-		Vector2 shotWorldPos;
+		Vector2 startTileCoords;
 		int gridWidth = SWGM.shared.msc.opponent.gridController.gridWidth;
 		Rect gridBounds = SWGM.shared.msc.opponent.gridController.gridBounds;
 		// The beam starts in the corner opposite the target's quadrant so it crosses the grid.
 		// Both axes are compared with gridWidth, so the grid is treated as square.
 		if(targetTile.x <= gridWidth*0.5f && targetTile.y <= gridWidth*0.5f)
 		{
-			shotWorldPos = new Vector2(gridWidth,gridWidth);
+			startTileCoords = new Vector2(gridWidth,gridWidth);
 		}
 		else if(targetTile.x > gridWidth*0.5f && targetTile.y <= gridWidth*0.5f)
 		{
-			shotWorldPos = new Vector2(0,gridWidth);
+			startTileCoords = new Vector2(0,gridWidth);
 		}
 		else if(targetTile.x <= gridWidth*0.5f && targetTile.y > gridWidth*0.5f)
 		{
-			shotWorldPos = new Vector2(gridWidth,0);
+			startTileCoords = new Vector2(gridWidth,0);
 		}
 		else
 		{
-			shotWorldPos = new Vector2(0,0);
+			startTileCoords = new Vector2(0,0);
 		}
 
-		Vector2 startPos = GetRealWorldPosition(shotWorldPos);
+		Vector2 startPos = GetRealWorldPosition(startTileCoords);
 		Vector2 endPos = GetRealWorldPosition(new Vector2(targetTile.x, targetTile.y));
 		
 		//play warning sound: 
@@ -169,7 +169,7 @@ public class TargetBeamController : MonoBehaviour {
 
 	public void AITweenToShotFinished(GridTile data)
 	{
-		GridTile targetTile = data as GridTile;
+		GridTile targetTile = data;
 		
 		if(data != null && targetTile == null)
 		{
