@@ -259,15 +259,15 @@ public class IfaceEnemyFleetController : MonoBehaviour {
     }
 
     // Animation numbers start at 1, in the order of the opponent's ships.
-    int num = 1;
+    int position = 1;
     foreach(GameObject go in SWGM.shared.msc.opponent.listShips) {
       ShipController sc = go.GetComponent<ShipController>();
       if(show) {
-        sc.StartRepresentingSpriteAnimation(num);
+        sc.StartRepresentingSpriteAnimation(position);
       } else {
         sc.StopRepresentingSpriteAnimation();
       }
-      num++;
+      position++;
     }
   }
 
