@@ -228,8 +228,8 @@ public class SWMoreGamesController : MonoBehaviour {
 			}
 			if(dict != null && dict.ContainsKey("games")) {
 				List<object> games = (List<object>) dict["games"];
-				foreach (object obj in games) {
-					Dictionary<string, object> dictGame = (Dictionary<string, object>)obj;
+				foreach (object game in games) {
+					Dictionary<string, object> dictGame = (Dictionary<string, object>)game;
 					if(dictGame.ContainsKey("identifier") && dictGame.ContainsKey("icon")){
 						string identifier		= (string)dictGame["identifier"];
 						string icon				= (string)dictGame["icon"];
@@ -254,7 +254,7 @@ public class SWMoreGamesController : MonoBehaviour {
 								File.WriteAllBytes(iconPath, www.bytes);
 							}
 
-							SWGameEntry entry		= (SWGameEntry)Instantiate(baseEntry);
+							SWGameEntry entry		= Instantiate(baseEntry);
 							entry.transform.parent	= tfInterface;
 							entry.transform.localPosition = Vector3.zero;
 							string[] splitString	= icon.Split('/');
