@@ -126,7 +126,7 @@ public class SWGameCircleManager : MonoBehaviour
     public void SubmitScore(int score) {
         // Calls made before the service is ready are dropped, not queued.
         if (isReady) {
-            AGSLeaderboardsClient.SubmitScore("fleetbattle_lb_highscore", score, 0);
+            AGSLeaderboardsClient.SubmitScore(SWConstants.AmazonGameCircle.Leaderboards.highscore, score, 0);
         }
     }
 
