@@ -1307,13 +1307,13 @@ public class SWGM
     /// </summary>
     public void ShowBigWindow(string text, GameObject callbackReceiver, string callbackMethodCancel, string buttonTitleCancel, System.Action<bool> callbackDontShow = null, bool backKeyIsConfirm = false, string windowName = null)
     {
-        GameObject showBigWindow = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/WindowBig"), Vector3.zero, Quaternion.identity);
+        GameObject bigWindow = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/WindowBig"), Vector3.zero, Quaternion.identity);
         GameObject windowAnchor = GameObject.Find("AnchorCenter");
         
-        showBigWindow.transform.parent = windowAnchor.transform;
-        showBigWindow.transform.localPosition = new Vector3(0, 0, -130);
+        bigWindow.transform.parent = windowAnchor.transform;
+        bigWindow.transform.localPosition = new Vector3(0, 0, -130);
         
-        WindowProgScript cwScript = showBigWindow.GetComponent<WindowProgScript>();
+        WindowProgScript cwScript = bigWindow.GetComponent<WindowProgScript>();
         cwScript.textWindow.text = text;
 
         if (backKeyIsConfirm)
@@ -1329,7 +1329,7 @@ public class SWGM
         }
 
         if (windowName != null) {
-            showBigWindow.name = windowName;
+            bigWindow.name = windowName;
         }
 
         progWindow = cwScript;
