@@ -460,18 +460,18 @@ public class PageController : MonoBehaviour
                 replaceableHashtable.Add("#game#", seriesString);
                 localizedString = SWHelper.GetLocalizedPlaceholderExchangedString(locaKey, replaceableHashtable);
 
-                SWGM.shared.ShowBigWindow(localizedString, this.gameObject, "BigWindowClosed", SWHelper.GetLocalizedString("< Close >"), (bool obj) => {
-                    SWDebug.Log("dont show is :" + obj);
+                SWGM.shared.ShowBigWindow(localizedString, this.gameObject, "BigWindowClosed", SWHelper.GetLocalizedString("< Close >"), (bool dontShow) => {
+                    SWDebug.Log("dont show is :" + dontShow);
                     // Only AirBattle and SpaceBattle store the "don't show" choice. A FleetBattle
                     // opponent saves nothing.
                     if (opponent.gameSeries == PlayerGameSeries.AirBattle)
                     {
-                        SWGM.shared.optionsDontShowAirBattleAlert = obj;
+                        SWGM.shared.optionsDontShowAirBattleAlert = dontShow;
                         SWGM.shared.SaveOptions();
                     }
                     if (opponent.gameSeries == PlayerGameSeries.SpaceBattle)
                     {
-                        SWGM.shared.optionsDontShowSpaceBattleAlert = obj;
+                        SWGM.shared.optionsDontShowSpaceBattleAlert = dontShow;
                         SWGM.shared.SaveOptions();
                     }
                 }, false, "SeriesAlert");
