@@ -352,8 +352,8 @@ public class PlayerController : MonoBehaviour {
 	}
 
 	public ShipController GetShipById(int id) {
-		foreach (GameObject obj in listShips) {
-			ShipController sc = obj.GetComponent<ShipController>();
+		foreach (GameObject ship in listShips) {
+			ShipController sc = ship.GetComponent<ShipController>();
 			if (sc.shipID == id)
 				return sc;
 		}
