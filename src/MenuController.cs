@@ -135,12 +135,12 @@ public class MenuController : MonoBehaviour
 	private void Start()
 	{
 		sceneController = GameObject.Find("SceneController").GetComponent<StartSceneController>();
-		PlayMakerFSM[] components = sceneController.GetComponents<PlayMakerFSM>();
-		foreach (PlayMakerFSM playMakerFSM in components)
+		PlayMakerFSM[] fsms = sceneController.GetComponents<PlayMakerFSM>();
+		foreach (PlayMakerFSM fsm in fsms)
 		{
-			if (playMakerFSM.FsmName == "FSM_StartMenu")
+			if (fsm.FsmName == "FSM_StartMenu")
 			{
-				fsmStartMenu = playMakerFSM;
+				fsmStartMenu = fsm;
 			}
 		}
 		// Duration 0 hides everything at once, with no tween.
