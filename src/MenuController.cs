@@ -38,7 +38,7 @@ public class MenuController : MonoBehaviour
 
 	public static Vector3 offsetOutRightBottomButton;
 
-	public static GameObject goBackKey;
+	public static GameObject goBackButton;
 
 	public static bool backKeyPressed;
 
@@ -58,19 +58,19 @@ public class MenuController : MonoBehaviour
 		// Out position is 1.5 scaled screen widths to the right, keeping y and z.
 		offsetOut = new Vector3(cam.ScaledResolution.x * 1.5f, base.transform.localPosition.y, base.transform.localPosition.z);
 		offsetIn = new Vector3(0f, base.transform.localPosition.y, base.transform.localPosition.z);
-		if (goBackKey == null)
+		if (goBackButton == null)
 		{
-			goBackKey = GameObject.Find("ButtonBack");
-			if (goBackKey != null)
+			goBackButton = GameObject.Find("ButtonBack");
+			if (goBackButton != null)
 			{
 				// Puts the back button 10 units inside the left edge: -width/2 + half collider
 				// width + 10. For example, width 1024 and extent 40 give -512 + 40 + 10 = -462.
-				float x = (0f - cam.ScreenExtents.size.x) * 0.5f + goBackKey.GetComponent<Collider>().bounds.extents.x + 10f;
-				offsetInLeftBottomButton = new Vector3(x, goBackKey.GetComponent<Collider>().bounds.extents.y + 10f, goBackKey.transform.localPosition.z);
+				float x = (0f - cam.ScreenExtents.size.x) * 0.5f + goBackButton.GetComponent<Collider>().bounds.extents.x + 10f;
+				offsetInLeftBottomButton = new Vector3(x, goBackButton.GetComponent<Collider>().bounds.extents.y + 10f, goBackButton.transform.localPosition.z);
 				// Hidden position is 128 units down and left of where the button sits in the
 				// scene.
-				offsetOutLeftBottomButton = new Vector3(goBackKey.transform.localPosition.x - 128f, goBackKey.transform.localPosition.y - 128f, goBackKey.transform.localPosition.z);
-				goBackKey.transform.localPosition = offsetOutLeftBottomButton;
+				offsetOutLeftBottomButton = new Vector3(goBackButton.transform.localPosition.x - 128f, goBackButton.transform.localPosition.y - 128f, goBackButton.transform.localPosition.z);
+				goBackButton.transform.localPosition = offsetOutLeftBottomButton;
 			}
 		}
 		if (goOptionsButton == null)
@@ -200,16 +200,16 @@ public class MenuController : MonoBehaviour
 		{
 			Go.killAllTweensWithTarget(goOptionsButton.transform);
 		}
-		if (goBackKey != null)
+		if (goBackButton != null)
 		{
-			Go.killAllTweensWithTarget(goBackKey.transform);
+			Go.killAllTweensWithTarget(goBackButton.transform);
 		}
 		if (goInterfaceGameCircle != null)
 		{
 			Go.killAllTweensWithTarget(goInterfaceGameCircle.transform);
 		}
 		goOptionsButton = null;
-		goBackKey = null;
+		goBackButton = null;
 		goInterfaceGameCircle = null;
 	}
 
@@ -293,12 +293,12 @@ public class MenuController : MonoBehaviour
 				disableOptionsButton();
 			}
 		}
-		if (goBackKey != null)
+		if (goBackButton != null)
 		{
-			Go.killAllTweensWithTarget(goBackKey.transform);
+			Go.killAllTweensWithTarget(goBackButton.transform);
 			if (duration > 0f)
 			{
-				Go.to(goBackKey.transform, duration, new GoTweenConfig().setEaseType(GoEaseType.QuadInOut).vector3Prop("localPosition", offsetOutLeftBottomButton)
+				Go.to(goBackButton.transform, duration, new GoTweenConfig().setEaseType(GoEaseType.QuadInOut).vector3Prop("localPosition", offsetOutLeftBottomButton)
 					.onComplete(delegate
 					{
 						disableBackButton();
@@ -345,12 +345,12 @@ public class MenuController : MonoBehaviour
 
 	private void enableBackButton()
 	{
-		goBackKey.SetActive(value: true);
+		goBackButton.SetActive(value: true);
 	}
 
 	private void disableBackButton()
 	{
-		goBackKey.SetActive(value: false);
+		goBackButton.SetActive(value: false);
 	}
 
 	private void setIsBluetoothNetwork(bool value)
@@ -382,12 +382,12 @@ public class MenuController : MonoBehaviour
 		{
 			Debug.Log("Options Button is null!");
 		}
-		if (goBackKey != null && SWGM.shared.curMenuController.name != "MenuStart")
+		if (goBackButton != null && SWGM.shared.curMenuController.name != "MenuStart")
 		{
 			enableBackButton();
 			if (duration > 0f)
 			{
-				Go.to(goBackKey.transform, duration, new GoTweenConfig().setEaseType(GoEaseType.QuadInOut).vector3Prop("localPosition", offsetInLeftBottomButton));
+				Go.to(goBackButton.transform, duration, new GoTweenConfig().setEaseType(GoEaseType.QuadInOut).vector3Prop("localPosition", offsetInLeftBottomButton));
 			}
 		}
 		// With duration 0 the bar is not moved.
