@@ -330,11 +330,11 @@ public class ShipController : MonoBehaviour {
 	}
 	public void SetShipDestroyed(){
 		StopRepresentingSpriteAnimation();
-		foreach(tk2dSlicedSprite sprite in listRepresentingSpriteHitPoints){
-			sprite.color = new Color(
-				sprite.color.r,
-				sprite.color.g,
-				sprite.color.b,
+		foreach(tk2dSlicedSprite hitPointSprite in listRepresentingSpriteHitPoints){
+			hitPointSprite.color = new Color(
+				hitPointSprite.color.r,
+				hitPointSprite.color.g,
+				hitPointSprite.color.b,
 				0);
 		}
 		GetComponent<Renderer>().enabled = true;
@@ -448,13 +448,13 @@ public class ShipController : MonoBehaviour {
 		
 		foreach(Vector2 v in normalizedShipPoints){
 			
-			Vector2 tmp;
-			tmp = new Vector2();
+			Vector2 tilePos;
+			tilePos = new Vector2();
 			
 			// Y is subtracted because the normalized y is inverted relative to the grid.
-			tmp.x = gt.x-centerNormalizedShipPoints.x+v.x;
-			tmp.y = gt.y-v.y+(centerNormalizedShipPoints.y);
-			tmpOccupiedTiles.Add(tmp);
+			tilePos.x = gt.x-centerNormalizedShipPoints.x+v.x;
+			tilePos.y = gt.y-v.y+(centerNormalizedShipPoints.y);
+			tmpOccupiedTiles.Add(tilePos);
 		}
 		
 		return tmpOccupiedTiles;
