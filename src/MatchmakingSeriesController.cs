@@ -79,33 +79,33 @@ public class MatchmakingSeriesController : MonoBehaviour
 		{
 			if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 			{
-				url = "amzn://apps/android?p=de.nordero.fleetbattle";
+				url = SWConstants.StoreLinks.Amazon.urlFleetBattle;
 			}
 			else
 			{
-				url = "https://play.google.com/store/apps/details?id=de.prinoro.fleetbattle";
+				url = SWConstants.StoreLinks.GooglePlay.urlFleetBattle;
 			}
 		}
 		else if (series == PlayerGameSeries.AirBattle)
 		{
 			if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 			{
-				url = "amzn://apps/android?p=de.nordero.airbattle";
+				url = SWConstants.StoreLinks.Amazon.urlAirBattle;
 			}
 			else
 			{
-				url = "https://play.google.com/store/apps/details?id=de.nordero.airbattle";
+				url = SWConstants.StoreLinks.GooglePlay.urlAirBattle;
 			}
 		}
 		else if (series == PlayerGameSeries.SpaceBattle)
 		{
 			if (SWProjectSettings.androidVersion == AndroidVersion.Amazon)
 			{
-				url = "amzn://apps/android?p=de.nordero.spacebattle";
+				url = SWConstants.StoreLinks.Amazon.urlSpaceBattle;
 			}
 			else
 			{
-				url = "https://play.google.com/store/apps/details?id=de.nordero.spacebattle";
+				url = SWConstants.StoreLinks.GooglePlay.urlSpaceBattle;
 			}
 		}
 		if (url != null)
